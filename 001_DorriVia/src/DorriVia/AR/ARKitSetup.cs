@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace DorriVia.AR
+{
+    /// <summary>
+    /// Has no behaviour.
+    /// </summary>
+    public class ARKitSetup : MonoBehaviour
+    {
+    }
+}

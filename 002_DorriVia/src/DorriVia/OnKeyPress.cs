@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace DorriVia
+{
+    public class OnKeyPress : MonoBehaviour
+    {
+
+    }
+}

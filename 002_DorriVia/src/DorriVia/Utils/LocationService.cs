@@ -1,0 +1,10 @@
+namespace DorriVia.Utils
+{
+	/// <summary>
+	/// Holds no members.
+	/// </summary>
+	public class LocationService
+	{
+
+	}
+}

@@ -1,0 +1,105 @@
+using UnityEngine;
+using System;
+using System.IO;
+
+namespace DorriVia.Utils
+{
+    public class UnityDeeplinks : MonoBehaviour
+    {
+        public EventManagerTrigger eventTrigger;
+
+    void Start()
+        {
+
+        }
+
+        /// <summary>
+        /// On resume, files shared through the intent are imported; if none are found,
+        /// "URLStartFinished" is raised instead.
+        /// </summary>
+        void OnApplicationPause(bool pause)
+        {
+            if (!pause)
+            {
+                var foundList = GetIntentObjPath();
+
+                if (foundList.Count > 0)
+                {
+                    eventTrigger.TriggerEvent(foundList);
+                }
+                else
+                {
+                    BasicsApp.root.appEventManager.Trigger("URLStartFinished");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Copies each Uri in the intent's "files" extra into persistentDataPath/AldeTraImport and
+        /// returns the local paths. Files with the same name overwrite each other. Android only.
+        /// </summary>
+        public static System.Collections.Generic.List<string> GetIntentObjPath()
+        {
+            System.Collections.Generic.List<String> foundFiles = new System.Collections.Generic.List<String>();
+
+            AndroidJavaClass cls_UnityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+            AndroidJavaObject activity = cls_UnityPlayer.GetStatic<AndroidJavaObject>("currentActivity");      
+            AndroidJavaObject contentResolver = activity.Call<AndroidJavaObject>("getContentResolver");
+            AndroidJavaObject intent = activity.Call<AndroidJavaObject>("getIntent");
+
+            var parcelableArray = intent.Call<AndroidJavaObject[]>("getParcelableArrayExtra", "files");
+
+            //get Java class for cast()
+            AndroidJavaClass clsClass = new AndroidJavaClass("java.lang.Class");
+
+            if (parcelableArray != null)
+            {
+                foreach (var currentParcel in parcelableArray)
+                {
+                    // Parcelables are cast to android.net.Uri through reflection, since a typed
+                    // array cannot be requested.
+                    AndroidJavaObject uri = clsClass.CallStatic<AndroidJavaObject>("forName", "android.net.Uri").Call<AndroidJavaObject>("cast", currentParcel);
+                    string uriPath = uri.Call<string>("toString");
+                    AndroidJavaObject parc = contentResolver.Call<AndroidJavaObject>("openFileDescriptor", uri, "r");
+
+                    if (parc == null)
+                    {
+                        Debug.Log("Cant open File.");
+                    }
+                    else
+                    {
+                        long size = parc.Call<long>("getStatSize");
+
+                        string extension = Path.GetExtension(uriPath);
+                        string fileName = Path.GetFileNameWithoutExtension(uriPath);
+
+                        if (!Directory.Exists(Path.Combine(Application.persistentDataPath, "AldeTraImport")))
+                        {
+                            Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "AldeTraImport"));
+                        }
+
+                        string path = Path.Combine(Application.persistentDataPath, "AldeTraImport");
+
+                        path += "/" + fileName + extension;
+
+                        AndroidJavaObject iStream = contentResolver.Call<AndroidJavaObject>("openInputStream", uri);
+                        AndroidJavaObject outFile = new AndroidJavaObject("java.io.File", path);
+                        AndroidJavaObject outStream = new AndroidJavaObject("java.io.FileOutputStream", outFile);
+                        AndroidJavaObject inChann = iStream.Call<AndroidJavaObject>("getChannel");
+                        AndroidJavaObject outChann = outStream.Call<AndroidJavaObject>("getChannel");
+                        // Copies getStatSize bytes in one call; an unknown size is reported as -1.
+                        outChann.Call<long>("transferFrom", inChann, 0L, size);
+
+                        inChann.Call("close");
+                        outChann.Call("close");
+                        foundFiles.Add(path);
+
+                        parc.Call("close");
+                    }
+                }
+            }
+
+            return foundFiles;
+        }
+    }
+}
