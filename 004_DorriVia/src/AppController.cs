@@ -5,7 +5,6 @@ using DorriVia.AR;
 using DorriVia.OBJ;
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.Rendering;
 using UnityEngine.UI;
 
 namespace DorriVia

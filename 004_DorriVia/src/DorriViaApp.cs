@@ -6,10 +6,7 @@ using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using DorriVia.Utils;
 using WelriRex;
-using WelriRex.WebAPI;
-using UnityEngine.SceneManagement;
 using DorriVia.OBJ;
-using DorriVia.ObjectController;
 
 namespace DorriVia { 
     public class DorriViaApp : MonoBehaviour

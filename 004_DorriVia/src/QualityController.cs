@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using DorriVia.AR;
 using DorriVia.OBJ;
-using UnityEngine.Rendering;
 using UnityEngine;
 
 namespace DorriVia

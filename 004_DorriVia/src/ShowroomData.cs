@@ -21,11 +21,20 @@ namespace DorriVia
 
         public void AddExhibitToShowroom(Showroom showroom, Exhibit exhibit)
         {
-
+            if (!showroomDictionary.TryGetValue(showroom, out var exhibitList))
+            {
+                exhibitList = new List<Exhibit>();
+                showroomDictionary.Add(showroom, exhibitList);
+            }
+            exhibitList.Add(exhibit);
         }
 
         public void AddExhibitsToShowroom(Showroom showroom, List<Exhibit> exhibits)
         {
+            foreach (Exhibit exhibit in exhibits)
+            {
+                AddExhibitToShowroom(showroom, exhibit);
+            }
         }
 
         public List<Exhibit> GetExhibitsForShowroom(Showroom showroom)

@@ -66,8 +66,8 @@ namespace DorriVia
             // because it removes its own listener.
             StartCoroutine(AppUtility.WaitForSeconds(() => 
             {
-                SetupTutorial(StringTable.GetString(StringTableEnum.WELCOME_TUTORIAL_TITLE),
-                StringTable.GetString(StringTableEnum.WELCOME_TUTORIAL_TEXT),
+                SetupTutorial(StringTable.GetString(StringTableEnum.help_welcomeTitle),
+                StringTable.GetString(StringTableEnum.help_welcome),
                 welcomeImage, BasicsApp.root.appPreferences.LoadBoolPref(DorriViaApp.PrefKeys.welcomeTutorial.ToString(), true),
                 "WELCOME");
 
@@ -85,7 +85,7 @@ namespace DorriVia
             if (enbale)
             {
                 SetupTutorial(string.Empty,
-                StringTable.GetString(StringTableEnum.FLOORSEARCH_TUTORIAL_TEXT),
+                StringTable.GetString(StringTableEnum.help_floorsearchTutorial),
                 floorSearchImage, BasicsApp.root.appPreferences.LoadBoolPref(DorriViaApp.PrefKeys.floorSearchTutorial.ToString(), true),
                 "FLOORSEARCH");
 
@@ -115,8 +115,8 @@ namespace DorriVia
 
             if (enable)
             {
-                SetupTutorial(StringTable.GetString(StringTableEnum.ADVANCED_TUTORIAL_TITLE),
-                StringTable.GetString(StringTableEnum.ADVANCED_TUTORIAL_TEXT),
+                SetupTutorial(StringTable.GetString(StringTableEnum.help_occlusionTitle),
+                StringTable.GetString(StringTableEnum.help_occlusionTutorial),
                 advancedImage, BasicsApp.root.appPreferences.LoadBoolPref(DorriViaApp.PrefKeys.advancedTutorial.ToString(), true),
                 "OCCLUSIONSCAN");
 

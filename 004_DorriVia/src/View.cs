@@ -1,7 +1,6 @@
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using WelriRex.WebAPI.Responses;
 using DorriVia.OBJ;
 
 namespace DorriVia { 

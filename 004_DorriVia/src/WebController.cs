@@ -5,7 +5,6 @@ using WelriRex.Models;
 using WelriRex.Requests;
 using System.Collections.Generic;
 using UnityEngine.Events;
-using WelriRex.Utils;
 using DorriVia.Utils;
 
 namespace DorriVia

@@ -61,4 +61,14 @@ namespace WelriRex
         public string Message { get; set; }
         public ResponseError[] Errors { get; set; }
     }
+
+    /// <summary>
+    /// One error of a status, naming the request field it concerns.
+    /// </summary>
+    public class ResponseError
+    {
+        public string ErrorCode { get; set; }
+        public string Message { get; set; }
+        public string FieldName { get; set; }
+    }
 }

@@ -13,6 +13,8 @@ namespace WelriRex
     public class SessionController : MonoBehaviour
     {
 
+        public string baseUrl = "https://portal.example";
+
         private Connection _connection;
 
         private GuestSession _guestSession;
@@ -38,10 +40,9 @@ namespace WelriRex
         /// </summary>
         private void Awake()
         {
-            string baseUrl = "https://portal.example";
             _connection = new Connection(baseUrl);
             _userSession = new UserSession(_connection);
-            _guestSession = new GuestSession(_connection, apiKey: "YOUR_API_KEY");
+            _guestSession = new GuestSession(_connection, privateKey: "YOUR_API_KEY");
         }
 
 

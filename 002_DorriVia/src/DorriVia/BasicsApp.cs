@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using DorriVia.Utils;
 
 #pragma warning disable 618

@@ -9,6 +9,8 @@ namespace DorriVia.AR
     public class ARCoreSetup : MonoBehaviour
     {
         public static ARCoreSetup arcore;
+        public static event System.Action<GameObject> planeCreatedEvent;
+        public static event System.Action<GameObject> planeUpdatedEvent;
 
         private void Awake()
         {

@@ -79,7 +79,7 @@ namespace DorriVia.AR
             showNewObjectRoutine = ARReferences.root.StartCoroutine(WaitForARSetup(() =>
             {
                 ARReferences.root.arManager.FindNewFloor();
-                AndroidPlaneWrapper.StartSession();
+                ARCoreSetup.StartSession();
                 ARReferences.root.arEventManager.Trigger("NewObjectLoaded", currentViewObject);
             }));
         }

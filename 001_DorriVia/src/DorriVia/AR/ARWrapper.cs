@@ -28,8 +28,8 @@ namespace DorriVia.AR
 
         void Start()
         {
-            AndroidPlaneWrapper.planeCreatedEvent += InvokePlaneCreatedEvent;
-            AndroidPlaneWrapper.planeUpdatedEvent += InvokePlaneUpdatedEvent;
+            ARCoreSetup.planeCreatedEvent += InvokePlaneCreatedEvent;
+            ARCoreSetup.planeUpdatedEvent += InvokePlaneUpdatedEvent;
 
             session = arCoreSessionObj.GetComponent<ARCoreSession>();
 

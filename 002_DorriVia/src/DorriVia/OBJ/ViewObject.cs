@@ -43,6 +43,8 @@ namespace DorriVia.OBJ
             }
         }
 
+        public void ToggleVisibility() => ToggleVisibility(hidden);
+
         public void ToggleVisibility(bool state, bool forceToggle = false, bool includeGravity = false)
         {
             // Acts only on a real change unless forceToggle is set. Gravity changes only when
