@@ -63,8 +63,8 @@ namespace DorriVia
 					{
 						if (texture != null)
 						{
-							DorriViaApp.root.view.previewImage.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
-							DorriViaApp.root.view.previewImage.color = new Color(1, 1, 1);
+							DorriViaApp.root.view.currentLogo.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
+							DorriViaApp.root.view.currentLogo.color = new Color(1, 1, 1);
 						}
 						else//load logo again
 						{

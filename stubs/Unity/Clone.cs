@@ -122,6 +122,20 @@ namespace UnityEngine
             return copy;
         }
 
+        // As Unity's serializer does for a new component: serialized fields left null get an empty value.
+        internal static void InitSerialized(Component c)
+        {
+            for (Type t = c.GetType(); t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(Fields))
+                {
+                    Type ft = f.FieldType;
+                    if (f.GetValue(c) != null || (f.Attributes & FieldAttributes.NotSerialized) != 0 || !(f.IsPublic || f.IsDefined(typeof(SerializeField)))) continue;
+                    if (ft == typeof(string)) f.SetValue(c, "");
+                    else if (ft.IsArray) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
+                    else if (!typeof(Object).IsAssignableFrom(ft) && Serializable(ft, null) && !ft.IsValueType && ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null) f.SetValue(c, Activator.CreateInstance(ft, true));
+                }
+        }
+
         internal object Remap(object target) => target is Object o && map.TryGetValue(o, out Object mapped) ? mapped : target;
     }
 }

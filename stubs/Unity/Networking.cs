@@ -13,6 +13,10 @@ namespace UnityEngine.Networking
     {
         static readonly HttpClient client = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
         public volatile bool done;
+        readonly ManualResetEventSlim finished = new ManualResetEventSlim();
+        // While a transfer is pending, frames keep real time as on a phone: a frame waits for it up to one frame time.
+        static int pacedFrame = -1;
+        static DateTime frameEnd;
         public bool networkError;
         public long code;
         public string reason, error;
@@ -25,7 +29,7 @@ namespace UnityEngine.Networking
             {
                 try { await t.Run(url, method, upload, headers, chunked, timeout); }
                 catch (Exception e) { t.networkError = true; t.error = e.Message; }
-                finally { t.done = true; }
+                finally { t.done = true; t.finished.Set(); }
             });
             return t;
         }
@@ -69,6 +73,15 @@ namespace UnityEngine.Networking
             }
         }
 
+        internal bool Poll()
+        {
+            if (done) return true;
+            if (Time.frameCount != pacedFrame) { pacedFrame = Time.frameCount; frameEnd = DateTime.UtcNow.AddSeconds(StandIn.Player.FrameTime); }
+            TimeSpan left = frameEnd - DateTime.UtcNow;
+            if (left > TimeSpan.Zero) finished.Wait(left);
+            return done;
+        }
+
         internal static string Text(byte[] bytes)
         {
             using var reader = new StreamReader(new MemoryStream(bytes), System.Text.Encoding.UTF8, true);
@@ -102,7 +115,7 @@ namespace UnityEngine.Networking
             return new UnityWebRequestAsyncOperation(this);
         }
 
-        public bool isDone => transfer != null && transfer.done && Finish();
+        public bool isDone => transfer != null && transfer.Poll() && Finish();
         public bool isNetworkError => isDone && transfer.networkError;
         public bool isHttpError => isDone && !transfer.networkError && transfer.code >= 400;
         public long responseCode => isDone ? transfer.code : 0;
@@ -180,7 +193,7 @@ namespace UnityEngine
             transfer = Networking.Transfer.Start(url, "GET", null, new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, string>>(), false, 0);
         }
 
-        public bool isDone => transfer.done;
+        public bool isDone => transfer.Poll();
         public override bool keepWaiting => !isDone;
         public string error => !isDone ? null : transfer.networkError ? transfer.error
             : transfer.code >= 400 ? transfer.code + " " + transfer.reason : null;

@@ -108,6 +108,8 @@ namespace StandIn
             foreach (GameObject root in GameObject.roots.ToList()) root.DestroyNow();
             destroys.Clear();
             PlayerPrefs.Forget();
+            AndroidDevice.Reset();
+            UnityEngine.Input.currentTouches = new Touch[0];
             firstFrameDone = false;
         }
 
@@ -165,6 +167,9 @@ namespace StandIn
                     case "scroll": UnityEngine.Input.scroll = new Vector2(0, Number(words[1])); Frame(); break;
                     case "wait": Wait(Number(words[1])); break;
                     case "intent": AndroidDevice.Share(words.Skip(1).ToArray()); SendPause(false); Frame(); break;
+                    case "plane": ArDevice.Plane(words[1], new Vector3(Number(words[2]), Number(words[3]), Number(words[4])), Number(words[5])); Frame(); break;
+                    case "pose": ArDevice.Pose(new Vector3(Number(words[1]), Number(words[2]), Number(words[3])), Number(words[4]), Number(words[5])); Frame(); break;
+                    case "light": ArDevice.Light(Number(words[1])); Frame(); break;
                     case "keyboard": AndroidDevice.KeyboardHeight = (int)Number(words[1]); Frame(); break;
                     case "pause": SendPause(true); Frame(); break;
                     case "resume": SendPause(false); Frame(); break;

@@ -7,7 +7,7 @@ namespace cakeslice
 {
     public class OutlineEffect : MonoBehaviour
     {
-        [NonSerialized] internal readonly List<Outline> outlines = new List<Outline>();
+        [NonSerialized] public readonly List<Outline> outlines = new List<Outline>();
         public Color lineColor0 = Color.red;
 
         public void AddOutline(Outline outline)

@@ -26,6 +26,7 @@ namespace DorriVia.AR
         private void Start()
         {
             ARReferences.root.arEventManager.AddListener("PlaneUpdate", PlaneCheck);
+            ARReferences.root.arEventManager.AddListener("LightEstimationUpdate", payload => UpdateLightEstimation(payload.GetPayloadData<float>()));
         }
 
         public void DisablePlaneChecking()

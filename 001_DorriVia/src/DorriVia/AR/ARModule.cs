@@ -86,6 +86,8 @@ namespace DorriVia.AR
 
         public static void ChangeObjectVisibility(bool hidden)
         {
+            if (currentViewObject != null)
+                currentViewObject.ToggleVisibility(!hidden);
         }
 
         /// <summary>
@@ -110,7 +112,7 @@ namespace DorriVia.AR
 
         public static void ResetPlanes()
         {
-
+            ARReferences.root.arManager.FindNewFloor(true);
         }
 
         /// <summary>

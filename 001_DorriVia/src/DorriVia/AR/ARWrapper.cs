@@ -38,9 +38,14 @@ namespace DorriVia.AR
             allPlanes = new List<GameObject>();
         }
         
+        void Update()
+        {
+            UpdateLightEstimation();
+        }
+
         void UpdateLightEstimation()
         {
-            lightEstimate = 0;
+            lightEstimate = Frame.LightEstimate.PixelIntensity;
             
             ARReferences.root.arEventManager.Trigger("LightEstimationUpdate", lightEstimate);
         }

@@ -64,7 +64,7 @@ namespace DorriVia.AR
             {
                 if(hit.collider != null)
                 {
-                    // Hitting "Floor", or hitting nothing, clears the current layer, so the next
+                    // Hitting "Floor", or hitting nothing, leaves the current layer, so the next
                     // plane hit counts as a switch.
                     if(hit.collider.gameObject.name.Equals("Floor") == false)
                     {
@@ -90,20 +90,7 @@ namespace DorriVia.AR
                                         }
                                     }
     
-                                    // currentPlaneLayer is null after a miss, in which case there
-                                    // are no old listeners to remove.
-                                    if(currentPlaneLayer != null)
-                                    {
-                                        foreach(var plane in currentPlaneLayer.GetAllPlanes())
-                                        {
-                                            if(plane != null)
-                                            {
-                                                var fader = plane.transform.root.GetComponentInChildren<PlaneFade>();
-                                                fader.RemoveListener();
-                                            }
-                                        }
-                                    }
-
+                                    LeaveCurrentLayer();
                                     currentPlaneLayer = layer;
                                     
                                     break;
@@ -113,18 +100,38 @@ namespace DorriVia.AR
                     }
                     else
                     {
-                        currentPlaneLayer = null;
+                        LeaveCurrentLayer();
                     }
                 }
                 else
                 {
-                    currentPlaneLayer = null;
+                    LeaveCurrentLayer();
                 }
             }
             else
             {
-                currentPlaneLayer = null;
+                LeaveCurrentLayer();
             }
+        }
+
+        /// <summary>
+        /// The planes of the layer left stop listening for updates, so they fade out 4 s later.
+        /// </summary>
+        void LeaveCurrentLayer()
+        {
+            if(currentPlaneLayer != null)
+            {
+                foreach(var plane in currentPlaneLayer.GetAllPlanes())
+                {
+                    if(plane != null)
+                    {
+                        var fader = plane.transform.root.GetComponentInChildren<PlaneFade>();
+                        fader.RemoveListener();
+                    }
+                }
+            }
+
+            currentPlaneLayer = null;
         }
     }
 

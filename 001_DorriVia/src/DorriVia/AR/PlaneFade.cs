@@ -16,10 +16,12 @@ namespace DorriVia.AR
 
         public void AddListener()
         {
+            ARReferences.root.arEventManager.AddListener("PlaneUpdate", OnPlaneUpdate);
         }
 
         public void RemoveListener()
         {
+            ARReferences.root.arEventManager.RemoveListener("PlaneUpdate", OnPlaneUpdate);
         }
 
         private void OnPlaneUpdate(EventPayload payload)
