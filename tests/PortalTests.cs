@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using Microsoft.Extensions.Hosting;
 using StandIn;
 using TMPro;
 using UnityEngine;
@@ -211,10 +212,9 @@ namespace DorriVia.Tests
             free.Stop();
             using var app = new AppRun(url);
             Until(() => AppRun.Logged("Could not login to WelriRex... trying again"));
-            var portal = Portal.PortalServer.Create(new[] { "--urls", url });
-            portal.StartAsync().Wait();
-            try { UntilItems(V.guestRoomContainer, Premium); }
-            finally { portal.StopAsync().Wait(); }
+            using var portal = Portal.PortalServer.Create(new[] { "--urls", url });
+            portal.Start();
+            UntilItems(V.guestRoomContainer, Premium);
         }
 
         [Fact]

@@ -32,7 +32,7 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => listeners.Add(call);
-        public void RemoveListener(UnityAction call) => listeners.Remove(call);
+        public void RemoveListener(UnityAction call) => listeners.RemoveAll(d => d.Equals(call));
         public void Invoke()
         {
             foreach (UnityAction a in listeners.ToList()) a();
@@ -43,7 +43,7 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => listeners.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => listeners.Remove(call);
+        public void RemoveListener(UnityAction<T0> call) => listeners.RemoveAll(d => d.Equals(call));
         public void Invoke(T0 arg0)
         {
             foreach (UnityAction<T0> a in listeners.ToList()) a(arg0);

@@ -109,16 +109,22 @@ namespace StandIn
             destroys.Clear();
             PlayerPrefs.Forget();
             AndroidDevice.Reset();
+            ArDevice.Reset();
             UnityEngine.Input.currentTouches = new Touch[0];
             firstFrameDone = false;
         }
 
+        /// <summary>A name or a path from a root; NAME#2 is the second object of that name.</summary>
         public static GameObject Find(string path)
         {
             string[] parts = path.Split('/');
+            if (parts.Length == 1)
+            {
+                string[] nth = path.Split('#');
+                int index = nth.Length > 1 ? int.Parse(nth[1]) - 1 : 0;
+                return GameObject.roots.ToList().SelectMany(All).Where(g => g.name == nth[0]).OrderBy(g => g.activeInHierarchy ? 0 : 1).Skip(index).FirstOrDefault();
+            }
             GameObject found = GameObject.roots.FirstOrDefault(g => g.name == parts[0] && g.activeInHierarchy) ?? GameObject.roots.FirstOrDefault(g => g.name == parts[0]);
-            if (parts.Length == 1 && found == null)
-                return GameObject.roots.ToList().SelectMany(All).OrderBy(g => g.activeInHierarchy ? 0 : 1).FirstOrDefault(g => g.name == path);
             for (int i = 1; i < parts.Length && found != null; i++) found = found.transform.Find(parts[i])?.gameObject;
             return found;
         }
