@@ -155,10 +155,10 @@ namespace StandIn
                 {
                     case "quit": return false;
                     case "tree": Print(Tree()); break;
-                    case "show": Print(Show(Target(words[1]))); break;
-                    case "click": Check(UiConsole.Click(Target(words[1])), "no button"); Frame(); break;
+                    case "show": Print(Show(Target(line.Substring(5).Trim()))); break;
+                    case "click": Check(UiConsole.Click(Target(line.Substring(6).Trim())), "no button"); Frame(); break;
                     case "type": Check(UiConsole.Type(Target(words[1]), line.Substring(line.IndexOf(words[1], 5) + words[1].Length).TrimStart()), "no input field"); Frame(); break;
-                    case "focus": Check(UiConsole.Focus(Target(words[1])), "no input field"); Frame(); break;
+                    case "focus": Check(UiConsole.Focus(Target(line.Substring(6).Trim())), "no input field"); Frame(); break;
                     case "key":
                         foreach (string k in words.Skip(1)) UnityEngine.Input.keysDown.Add(Enum.Parse<KeyCode>(k));
                         Frame();
