@@ -13,43 +13,33 @@ namespace DorriVia.Start
         public static GameObject Build()
         {
             // File browser canvas: open text into the Text, save text, save image
-            var canvas = Obj("Canvas", null, typeof(Canvas));
-            var open = Obj("OpenButton", canvas.transform, typeof(Image), typeof(Button), typeof(CanvasSampleOpenFileText)).GetComponent<CanvasSampleOpenFileText>();
+            var canvas = MainScene.Obj("Canvas", null, typeof(Canvas));
+            var open = MainScene.Obj("OpenButton", canvas.transform, typeof(Image), typeof(Button), typeof(CanvasSampleOpenFileText)).GetComponent<CanvasSampleOpenFileText>();
             open.Title = "Open text";
             open.Extension = "txt";
-            var saveText = Obj("SaveTextButton", canvas.transform, typeof(Image), typeof(Button), typeof(CanvasSampleSaveFileText)).GetComponent<CanvasSampleSaveFileText>();
+            var saveText = MainScene.Obj("SaveTextButton", canvas.transform, typeof(Image), typeof(Button), typeof(CanvasSampleSaveFileText)).GetComponent<CanvasSampleSaveFileText>();
             saveText.Title = "Save text";
             saveText.FileName = "sample";
             saveText.Extension = "txt";
-            var saveImage = Obj("SaveImageButton", canvas.transform, typeof(Image), typeof(Button), typeof(CanvasSampleSaveFileImage)).GetComponent<CanvasSampleSaveFileImage>();
+            var saveImage = MainScene.Obj("SaveImageButton", canvas.transform, typeof(Image), typeof(Button), typeof(CanvasSampleSaveFileImage)).GetComponent<CanvasSampleSaveFileImage>();
             saveImage.Title = "Save image";
             saveImage.FileName = "sample";
             saveImage.Extension = "png";
-            open.output = Obj("Text", canvas.transform, typeof(Text)).GetComponent<Text>();
+            open.output = MainScene.Obj("Text", canvas.transform, typeof(Text)).GetComponent<Text>();
 
             // Outline samples: the camera's effect, an outlined cube, a cube turning the other way
-            var camera = Obj("Camera", null, typeof(Camera), typeof(OutlineEffect), typeof(OutlineAnimation));
+            var camera = MainScene.Obj("Camera", null, typeof(Camera), typeof(OutlineEffect), typeof(OutlineAnimation));
             camera.tag = "MainCamera";
             camera.transform.position = new Vector3(0f, 0f, -5f);
-            var outlined = Obj("OutlineCube", null, typeof(MeshFilter), typeof(MeshRenderer), typeof(Outline), typeof(cakeslice.Toggle), typeof(MaterialSwitcher), typeof(Rotate));
+            var outlined = MainScene.Obj("OutlineCube", null, typeof(MeshFilter), typeof(MeshRenderer), typeof(Outline), typeof(cakeslice.Toggle), typeof(MaterialSwitcher), typeof(Rotate));
             outlined.GetComponent<MeshRenderer>().material = NewMaterial("Cube");
             outlined.GetComponent<MaterialSwitcher>().target = NewMaterial("Target");
-            var turning = Obj("RotateCube", null, typeof(MeshFilter), typeof(MeshRenderer), typeof(RotateObject));
+            var turning = MainScene.Obj("RotateCube", null, typeof(MeshFilter), typeof(MeshRenderer), typeof(RotateObject));
             turning.GetComponent<MeshRenderer>().material = NewMaterial("Cube");
             turning.transform.position = new Vector3(2f, 0f, 0f);
 
             foreach (GameObject root in new[] { canvas, camera, outlined, turning }) root.SetActive(true);
             return canvas;
-        }
-
-        static GameObject Obj(string name, Transform parent, params Type[] components)
-        {
-            var go = new GameObject(name);
-            if (parent == null) go.SetActive(false);
-            else go.transform.SetParent(parent, false);
-            if (parent is RectTransform || components.Contains(typeof(Canvas))) go.AddComponent<RectTransform>();
-            foreach (Type type in components) go.AddComponent(type);
-            return go;
         }
 
         static Material NewMaterial(string name) => new Material(Shader.Find("Standard")) { name = name };

@@ -84,6 +84,7 @@ namespace UnityEngine.UI
     public abstract class LayoutGroup : MonoBehaviour
     {
         public RectOffset padding { get; set; } = new RectOffset();
+        internal override string Describe() => "padding top " + padding.top;
     }
 
     public class VerticalLayoutGroup : LayoutGroup { }

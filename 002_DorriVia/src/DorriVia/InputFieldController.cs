@@ -37,9 +37,11 @@ namespace DorriVia {
             screenSizeFactor = mainCanvas.GetComponent<RectTransform>().rect.height / Screen.height;
             // Kept so the padding can always be restored to this value after a shift.
             originalLayoutPosition = this.layoutGroup.padding.top;
+            StartCoroutine(UpdateCanvasHeight());
         }
 
         void Update() {
+            currentlyFocused = inputFields.FirstOrDefault(CheckFocus);
         }
 
         void OnInputFieldClicked() {
