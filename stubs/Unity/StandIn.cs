@@ -114,17 +114,14 @@ namespace StandIn
             firstFrameDone = false;
         }
 
-        /// <summary>A name or a path from a root; NAME#2 is the second object of that name.</summary>
+        /// <summary>A name, or a path from a named object (roots first, then active ones); NAME#2 is the second of that name.</summary>
         public static GameObject Find(string path)
         {
             string[] parts = path.Split('/');
-            if (parts.Length == 1)
-            {
-                string[] nth = path.Split('#');
-                int index = nth.Length > 1 ? int.Parse(nth[1]) - 1 : 0;
-                return GameObject.roots.ToList().SelectMany(All).Where(g => g.name == nth[0]).OrderBy(g => g.activeInHierarchy ? 0 : 1).Skip(index).FirstOrDefault();
-            }
-            GameObject found = GameObject.roots.FirstOrDefault(g => g.name == parts[0] && g.activeInHierarchy) ?? GameObject.roots.FirstOrDefault(g => g.name == parts[0]);
+            string[] nth = parts[0].Split('#');
+            int index = nth.Length > 1 ? int.Parse(nth[1]) - 1 : 0;
+            GameObject found = GameObject.roots.ToList().SelectMany(All).Where(g => g.name == nth[0])
+                .OrderBy(g => g.transform.parent == null ? 0 : 1).ThenBy(g => g.activeInHierarchy ? 0 : 1).Skip(index).FirstOrDefault();
             for (int i = 1; i < parts.Length && found != null; i++) found = found.transform.Find(parts[i])?.gameObject;
             return found;
         }
@@ -230,7 +227,8 @@ namespace StandIn
             Transform t = go.transform;
             var sb = new StringBuilder();
             sb.AppendLine(go.name + (go.activeInHierarchy ? " active" : " inactive") + " layer " + go.layer);
-            sb.AppendLine("position " + t.position + " rotation " + t.eulerAngles + " scale " + t.lossyScale);
+            Vector3 scale = t.lossyScale;
+            sb.AppendLine("position " + t.position + " rotation " + t.eulerAngles + " scale " + string.Format(CultureInfo.InvariantCulture, "({0:0.####}, {1:0.####}, {2:0.####})", scale.x, scale.y, scale.z));
             foreach (Component c in go.components)
                 sb.AppendLine("  " + c.GetType().Name + (c is Behaviour b && !b.enabled ? " (disabled)" : "") + (c.Describe() is string d ? ": " + d : ""));
             return sb.ToString().TrimEnd();

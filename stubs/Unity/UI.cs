@@ -40,7 +40,7 @@ namespace UnityEngine.UI
     {
         public Sprite sprite { get; set; }
         public Texture mainTexture => sprite == null ? null : sprite.texture;
-        internal override string Describe() => "color " + StandIn.UiConsole.Show(color) + (sprite == null ? "" : ", sprite " + sprite.name);
+        internal override string Describe() => "color " + StandIn.UiConsole.Show(color) + (sprite == null ? "" : ", sprite " + (sprite.name != "" ? sprite.name : sprite.rect.width + "x" + sprite.rect.height));
     }
 
     public class Text : Graphic
