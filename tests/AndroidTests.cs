@@ -33,7 +33,7 @@ namespace DorriVia.Tests
         static Signing Stored() => new LocalUserAccount("de.teltedex", "").GetLocalAccountSigning();
 
         static string[] Rooms(GameObject container) =>
-            container.transform.Cast<Transform>().Select(t => t.Find("Name").GetComponent<TMP_Text>().text).ToArray();
+            container.GetComponentsInChildren<Transform>(true).Where(t => t.parent == container.transform).Select(t => t.Find("Name").GetComponent<TMP_Text>().text).ToArray();
 
         [Fact]
         public void SignInIsKeptInTheAccountRestoredOnTheNextStartAndGoneAfterLogout()

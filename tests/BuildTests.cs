@@ -74,10 +74,10 @@ namespace DorriVia.Tests
         public void AppPreferencesWritesAMissingDefaultBack()
         {
             var prefs = new GameObject("prefs").AddComponent<AppPreferences>();
-            PlayerPrefs.DeleteKey("testKey");
-            Assert.Equal(3, prefs.LoadIntPref("testKey", 3));
-            Assert.Equal(3, PlayerPrefs.GetInt("testKey"));
-            Assert.Equal(3, prefs.LoadIntPref("testKey", 9));
+            string key = System.Guid.NewGuid().ToString();
+            Assert.Equal(3, prefs.LoadIntPref(key, 3));
+            Assert.Equal(3, PlayerPrefs.GetInt(key));
+            Assert.Equal(3, prefs.LoadIntPref(key, 9));
             Object.DestroyImmediate(prefs.gameObject);
         }
 

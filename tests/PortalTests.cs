@@ -23,7 +23,7 @@ namespace DorriVia.Tests
         static readonly Color Red = new Color(1f, 0.78f, 0.78f);
 
         // "Name (second word of the location)", "+" when the thumbnail arrived; active items only.
-        static string[] Items(GameObject container) => container.transform.Cast<Transform>().Where(t => t.gameObject.activeSelf)
+        static string[] Items(GameObject container) => container.GetComponentsInChildren<Transform>(true).Where(t => t.parent == container.transform).Where(t => t.gameObject.activeSelf)
             .Select(t => t.Find("Name").GetComponent<TMP_Text>().text + (t.Find("SubText") is Transform s ? " (" + s.GetComponent<TMP_Text>().text + ")" : "")
                 + (t.Find("Thumb").GetComponent<Image>().sprite != null ? " +" : "")).ToArray();
 

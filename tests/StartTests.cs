@@ -1,3 +1,4 @@
+using System.Linq;
 using System.IO;
 using DorriVia.Utils;
 using StandIn;
@@ -51,11 +52,10 @@ namespace DorriVia.Tests
             Assert.StartsWith("Current FPS", Find("FpsText").GetComponent<TMP_Text>().text);
             AppRun.Do("key F9");
             Assert.Equal(0, overlay.alpha);
-            int level = QualitySettings.GetQualityLevel();
             AppRun.Do("key LeftShift DownArrow");
-            Assert.Equal(level - 1, QualitySettings.GetQualityLevel());
+            Assert.Equal("Quality level: Medium", Player.Log.Last());
             AppRun.Do("key LeftShift UpArrow");
-            Assert.Equal(level, QualitySettings.GetQualityLevel());
+            Assert.Equal("Quality level: High", Player.Log.Last());
         }
 
         [Fact]

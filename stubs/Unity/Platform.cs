@@ -64,7 +64,6 @@ namespace UnityEngine
         public static void SetString(string key, string value) => Values[key] = value;
         public static void SetInt(string key, int value) => Values[key] = (long)value;
         public static void SetFloat(string key, float value) => Values[key] = (double)value;
-        public static void DeleteKey(string key) => Values.Remove(key);
         public static void Save()
         {
             Directory.CreateDirectory(Application.persistentDataPath);
@@ -101,7 +100,7 @@ namespace UnityEngine
         public int tapCount { get; set; }
     }
 
-    public enum KeyCode { None, Tab, Return, Escape, Space, UpArrow, DownArrow, LeftArrow, RightArrow, LeftShift, RightShift, F9, K, M }
+    public enum KeyCode { Tab, Return, UpArrow, DownArrow, LeftShift, F9, K, M }
 
     public static class Input
     {
@@ -128,7 +127,6 @@ namespace UnityEngine
         public static float shadowDistance = 40f;
         public static int antiAliasing = 2;
 
-        public static int GetQualityLevel() => level;
         public static void IncreaseLevel() => SetLevel(Math.Min(level + 1, names.Length - 1));
         public static void DecreaseLevel() => SetLevel(Math.Max(level - 1, 0));
         private static void SetLevel(int value)
