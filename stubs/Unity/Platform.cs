@@ -117,7 +117,6 @@ namespace UnityEngine
         public static Vector2 mouseScrollDelta => scroll;
         public static int touchCount => currentTouches.Length;
         public static Touch[] touches => (Touch[])currentTouches.Clone();
-        public static Touch GetTouch(int index) => currentTouches[index];
     }
 
     public static class QualitySettings
