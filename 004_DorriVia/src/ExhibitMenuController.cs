@@ -85,7 +85,7 @@ namespace DorriVia
 			// Only entries that belong to this showroom are made visible again.
 			foreach (ExhibitItemController exhibitItemController in exhibitItemController)
 			{
-				if (exhibitItemController.showroom == showroom)
+				if (exhibitItemController.showroom.Id == showroom.Id)
 				{
 					exhibitItemController.gameObject.SetActive(true);
 				}

@@ -38,6 +38,7 @@ namespace DorriVia.AR
         private float YExtentMultiplier = 4f;
         private float holdDistance = 3f;
         private Vector3 transformOffset = Vector3.zero;
+        private Coroutine waitForFloorRoutine;
 
         private void Awake()
         {
@@ -59,10 +60,10 @@ namespace DorriVia.AR
 
         public void PickNewObject(ViewObject viewObject)
         {
-            // StopCoroutine by name does not stop a coroutine started from an IEnumerator, so
-            // several waits can be queued at once.
-            StopCoroutine("WaitForFloor");
-            StartCoroutine(WaitForFloor(() =>
+            // Only the latest pick waits for the floor.
+            if (waitForFloorRoutine != null)
+                StopCoroutine(waitForFloorRoutine);
+            waitForFloorRoutine = StartCoroutine(WaitForFloor(() =>
             {
                 viewObject.gameObject.SetActive(true);
                 viewObject.ToggleVisibility(true);

@@ -99,9 +99,8 @@ namespace DorriVia.OBJ {
                     textureWWW = null;
                 }
 
-                // mtlWWW is dereferenced whenever the OBJ loaded, so a missing or failed MTL
-                // throws here.
-                GameObject loadedModel = OBJLoader.LoadOBJFile(objWWW.bytes, mtlWWW.bytes, textureWWW, "NewModel");
+                // A missing or failed MTL is passed to the loader as null.
+                GameObject loadedModel = OBJLoader.LoadOBJFile(objWWW.bytes, mtlWWW?.bytes, textureWWW, "NewModel");
                 if (loadedModel != null) {
                     ModelInfo modelInfo = new ModelInfo();
                     if (modelInfoWWW != null) {
