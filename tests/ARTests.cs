@@ -134,10 +134,15 @@ namespace DorriVia.Tests
         {
             using var app = new AppRun();
             var warnings = Heard(AR.arEventManager, "LowLightWarning");
+            GameObject shown = DorriViaApp.root.view.mainCanvas.transform.Find("LowLightWarning").gameObject;
             AppRun.Do("light 100", "wait 0.4");
             Assert.Empty(warnings);
-            AppRun.Do("wait 0.2", "light 250", "wait 1", "light 400", "wait 1");
+            Assert.False(shown.activeSelf);
+            AppRun.Do("wait 0.2");
+            Assert.True(shown.activeSelf);
+            AppRun.Do("light 250", "wait 1", "light 400", "wait 1");
             Assert.Equal(new object[] { true, false }, warnings);
+            Assert.False(shown.activeSelf);
             // A flicker below 250 sends no warning, only the (unchanged) all-clear.
             AppRun.Do("light 100", "wait 0.2", "light 400", "wait 1");
             Assert.Equal(new object[] { true, false, false }, warnings);

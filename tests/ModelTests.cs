@@ -97,6 +97,12 @@ namespace DorriVia.Tests
             Assert.Equal(2, loading.Count);
             Assert.Null(items[1].viewObject);
             Assert.Equal("Sofa Alster", v.exhibitName.text);
+
+            // Placed once a floor is found; the welcome model's earlier wait for the floor was dropped.
+            AppRun.Do("click ViewModeButton", "plane floor 0 -1.4 0 3", "pose 0 0 0 45 0", "wait 1.5");
+            Assert.True(ARModule.currentViewObject.GetComponentInChildren<Renderer>().enabled);
+            Is(0.5f * 1.18f, ARReferences.root.selectionBox.GetComponent<SpriteRenderer>().size.x);
+            Assert.False(AppRun.Logged("Picked Object not valid!") || AppRun.Logged("NullReferenceException"));
         }
 
         [Fact]
@@ -185,6 +191,10 @@ namespace DorriVia.Tests
             WWW read = null;
             Run(OBJ.FileUtility.GetWWWFromPath(file, www => read = www));
             Assert.Equal("v 0 0 0", read.text);
+
+            ViewObject withoutMtl = null;   // an empty MTL path: the model loads with the loader's default material
+            Run(OBJ.FileUtility.LoadOBJFromURL(portal.Url + "/files/models/box/box.obj", "", new Dictionary<string, string>(), "", v => withoutMtl = v));
+            Assert.NotNull(withoutMtl);
         }
 
         [Fact]

@@ -152,11 +152,14 @@ namespace DorriVia.Tests
             using var portal = new PortalRun();
             using var app = new AppRun(portal.Url);
             var complete = Count("PasswordResetComplete");
-            AppRun.Do("type PasswordResetEmail anna@example.com", "click PasswordResetButton");
-            Until(() => complete() == 1 && !V.loadingImage.activeSelf);
+            GameObject confirmation = V.emailPasswordReset.transform.parent.Find("PasswordResetConfirmText").gameObject;
             AppRun.Do("type PasswordResetEmail nobody@example.com", "click PasswordResetButton");
             Until(() => AppRun.Logged("No user with this email") && !V.loadingImage.activeSelf);
-            Assert.Equal(1, complete());
+            Assert.False(confirmation.activeSelf);
+            AppRun.Do("type PasswordResetEmail anna@example.com", "click PasswordResetButton");
+            Until(() => complete() == 1 && !V.loadingImage.activeSelf);
+            Assert.True(confirmation.activeSelf);
+            Assert.Equal("We sent you an Email with further instructions to reset your password.", confirmation.GetComponent<TMP_Text>().text);
         }
 
         [Fact]
@@ -165,8 +168,13 @@ namespace DorriVia.Tests
             using var portal = new PortalRun();
             using var app = new AppRun(portal.Url);
             UntilItems(V.guestRoomContainer, Premium);
+            GameObject account = V.accountEmail.transform.parent.gameObject;
+            Assert.False(account.activeSelf);
+            Click(V.guestRoomContainer.transform.GetChild(0));
+            UntilItems(V.exhibitContainer, "Sofa Alster +", "Sessel Elbe +");
             Login("anna-secret");
             UntilItems(V.userRoomContainer, "Holzkontor Entwuerfe (Leipzig) +");
+            Assert.True(account.activeSelf);
             var guestLoads = Count("GuestShowroomsLoaded");
             Func<bool> welcomePreview = () => UnityEngine.Object.FindObjectsOfType<DorriVia.OBJ.ViewObject>()
                 .Any(o => o.name == "WelcomeOBJ(Clone)" && o.transform.position == V.previewCameraHandle.transform.position);
@@ -177,6 +185,9 @@ namespace DorriVia.Tests
             Assert.False(V.userRoomParent.activeSelf);
             Assert.Equal("Willkommen", V.exhibitName.text);
             Assert.True(welcomePreview());
+            Assert.False(account.activeSelf);
+            Click(V.guestRoomContainer.transform.GetChild(0));
+            UntilItems(V.exhibitContainer, "Sofa Alster +", "Sessel Elbe +");
         }
 
         [Fact]
