@@ -57,6 +57,26 @@ namespace DorriVia.Tests
         }
 
         [Fact]
+        public void ArCoreCheckEndsWithoutSupportOrAfterTheInstall()
+        {
+            GoogleARCore.Session.apkStatus = GoogleARCore.ApkAvailabilityStatus.UnsupportedDeviceNotCapable;
+            using (new AppRun())
+            {
+                bool? supported = null;
+                AR.arSetup.StartCoroutine(AR.arSetup.CheckARSupport(s => supported = s));
+                AppRun.Do("wait 0.5");
+                Assert.False(supported);
+            }
+            GoogleARCore.Session.apkStatus = GoogleARCore.ApkAvailabilityStatus.SupportedNotInstalled;
+            using (new AppRun())
+            {
+                AppRun.Do("wait 0.5");
+                Assert.True(AppRun.Logged("ARCore: installation requested"));
+                Assert.True(AR.arSetup.arSupport);
+            }
+        }
+
+        [Fact]
         public void PlaneBelowBecomesFloorAndTheModelIsPlacedPickedDraggedAndTurned()
         {
             using var app = new AppRun();

@@ -1,4 +1,4 @@
-// Stand-in for Google ARCore for Unity (GoogleARCore) and UnityEngine.Pose: a device that says SupportedInstalled, with the planes, pose and light estimate that the console reports.
+// Stand-in for Google ARCore for Unity (GoogleARCore) and UnityEngine.Pose: a device that says SupportedInstalled (an install request installs it), with the planes, pose and light estimate that the console reports.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -21,6 +21,8 @@ namespace GoogleARCore
         SupportedNotInstalled, SupportedApkTooOld, SupportedInstalled
     }
 
+    public enum ApkInstallationStatus { Success }
+
     public enum DetectedPlaneFindingMode { Disabled, Horizontal }
     public enum TrackableQueryFilter { All, New }
 
@@ -39,7 +41,13 @@ namespace GoogleARCore
 
         public static AsyncTask<ApkAvailabilityStatus> CheckApkAvailability() => new AsyncTask<ApkAvailabilityStatus>(apkStatus);
 
-        public static void RequestApkInstallation(bool userRequested) => Debug.Log("ARCore: installation requested");
+        // The user accepts: ARCore is installed, and the next check says so.
+        public static AsyncTask<ApkInstallationStatus> RequestApkInstallation(bool userRequested)
+        {
+            Debug.Log("ARCore: installation requested");
+            apkStatus = ApkAvailabilityStatus.SupportedInstalled;
+            return new AsyncTask<ApkInstallationStatus>(ApkInstallationStatus.Success);
+        }
 
         // Lists the planes while a session runs with plane finding on; New gives those not listed before.
         public static void GetTrackables<T>(List<T> trackables, TrackableQueryFilter filter = TrackableQueryFilter.All) where T : DetectedPlane

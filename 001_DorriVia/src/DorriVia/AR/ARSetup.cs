@@ -37,8 +37,8 @@ namespace DorriVia.AR
         }
 
         /// <summary>
-        /// Waits at least one frame, then until SetARCore has run. SetARCore is only reached on
-        /// SupportedInstalled, so for any other status the callback never runs.
+        /// Waits at least one frame, then until SetARCore has run, and reports whether AR is
+        /// supported.
         /// </summary>
         public System.Collections.IEnumerator CheckARSupport(System.Action<bool> callback)
         {
@@ -49,8 +49,8 @@ namespace DorriVia.AR
         }
 
         /// <summary>
-        /// Only SupportedInstalled marks the check as finished. Install requests and unknown
-        /// results leave arCoreSetup false, and nothing here runs the check again.
+        /// Finishes the check with SetARCore. After a successful install request the check runs
+        /// again.
         /// </summary>
         System.Collections.IEnumerator CheckCompatibility()
         {
@@ -68,13 +68,19 @@ namespace DorriVia.AR
                 case ApkAvailabilityStatus.SupportedNotInstalled:
                     {
                         Debug.Log("Supported, not installed, requesting installation");
-                        Session.RequestApkInstallation(false);
+                        var installTask = Session.RequestApkInstallation(false);
+                        yield return installTask.WaitForCompletion();
+                        if (installTask.Result == ApkInstallationStatus.Success)
+                            yield return CheckCompatibility();
                     }
                     break;
                 case ApkAvailabilityStatus.SupportedApkTooOld:
                     {
                         Debug.Log("Supported apk too old");
-                        Session.RequestApkInstallation(false);
+                        var installTask = Session.RequestApkInstallation(false);
+                        yield return installTask.WaitForCompletion();
+                        if (installTask.Result == ApkInstallationStatus.Success)
+                            yield return CheckCompatibility();
                     }
                     break;
                 case ApkAvailabilityStatus.UnknownTimedOut:
@@ -98,6 +104,10 @@ namespace DorriVia.AR
                     }
                     break;
             }
+
+            // Any status that did not end in support finishes the check without it.
+            if (!arCoreSetup)
+                SetARCore(checkTask.Result);
 
             yield break;
         }
