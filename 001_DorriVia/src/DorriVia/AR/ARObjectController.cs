@@ -39,6 +39,7 @@ namespace DorriVia.AR
         private float holdDistance = 3f;
         private Vector3 transformOffset = Vector3.zero;
         private Coroutine waitForFloorRoutine;
+        private Coroutine justPickedRoutine;
 
         private void Awake()
         {
@@ -95,10 +96,12 @@ namespace DorriVia.AR
 
         public void SelectObject(ViewObject obj, bool editMode)
         {
-            // Any held object is released first. The release is skipped within 0.1 s of the last
-            // pick.
+            // Any held object is released first, even within 0.1 s of the last pick.
             if (pickedObject != null)
+            {
+                justPicked = false;
                 ReleaseObject();
+            }
 
             obj.gameObject.SetActive(true);
 
@@ -116,8 +119,9 @@ namespace DorriVia.AR
                 // For 0.1 s after a pick, release and drag movement are ignored so the touch that
                 // selected the object does not also move or drop it.
                 justPicked = true;
-                StopCoroutine("JustPicked");
-                StartCoroutine(JustPicked());
+                if (justPickedRoutine != null)
+                    StopCoroutine(justPickedRoutine);
+                justPickedRoutine = StartCoroutine(JustPicked());
 
                 objectEditMode = editMode;
 
@@ -453,9 +457,10 @@ namespace DorriVia.AR
 
         private float GetFloorHeightFromCurrentObjectPosition()
         {
-            // If nothing is below, the hit stays default and the height returned is 0.
-            Physics.Raycast(pickedObject.transform.position, Vector3.down, out RaycastHit hit, Mathf.Infinity, layerMask);
-            return hit.point.y;
+            // If nothing is below, the height is the AR floor's.
+            if (Physics.Raycast(pickedObject.transform.position, Vector3.down, out RaycastHit hit, Mathf.Infinity, layerMask))
+                return hit.point.y;
+            return ARReferences.root.arManager.lowestPoint;
         }
     }
 }
