@@ -140,6 +140,9 @@ namespace DorriVia.Tests
 
             ModelInfo partial = new ModelInfo().GetModelInfoFromJSON("{'Scale':'m','Rotation':{'x':0,'y':0,'z':0}}");
             Assert.True(partial.modelInfoRaw.Size == null && partial.modelInfoRaw.Center == null);
+            var noScale = new ModelInfo(Encoding.UTF8.GetBytes("{'Size':{'x':100,'y':200,'z':50}}"));
+            Assert.Null(noScale.Scale);
+            Is(V(100, 200, 50), noScale.Size);
 
             var copy = (ModelInfo)new BinaryFormatter().Deserialize(new MemoryStream(info.GetModelInfoBytes()));
             Assert.Equal("cm", copy.Scale);
@@ -161,6 +164,11 @@ namespace DorriVia.Tests
             Is(V(200, 100, 100), vo.modelInfo.Size);
             Is(V(0, 50, 0), vo.modelInfo.Center);
             Is(V(0, 0.5f, 0), vo.transform.position);
+
+            json = new ModelInfo().GetModelInfoFromJSON("{'Size':{'x':400,'y':200,'z':100}}");   // no Scale: millimetres
+            vo = ObjUtility.SetupGameObject(Model(V(-100, 0, -50), V(100, 100, 50)), json);
+            Assert.Equal("mm", vo.modelInfo.Scale);
+            Is(V(0.4f, 0.2f, 0.1f), vo.modelInfo.unitySize);
         }
 
         [Fact]

@@ -51,7 +51,7 @@ namespace DorriVia.OBJ
             set
             {
                 _scale = value;
-                // Scale must not be null here, because GetScaleFromUnit calls Equals on it.
+                // A null Scale, as from JSON without one, gives the unknown unit's -1.
                 unitySize = Size * GetScaleFromUnit(Scale);
             }
         }
@@ -122,21 +122,21 @@ namespace DorriVia.OBJ
 
         /// <summary>
         /// Returns the multiplier to Unity units (metres). Unit names are case-sensitive, and any
-        /// other string returns -1.
+        /// other string, or null, returns -1.
         /// </summary>
         public static float GetScaleFromUnit(string unit)
         {
             float scaleMultiplier = default;
 
-            if (unit.Equals("m"))
+            if ("m".Equals(unit))
             {
                 scaleMultiplier = 1;
             }
-            else if (unit.Equals("cm"))
+            else if ("cm".Equals(unit))
             {
                 scaleMultiplier = .01f;
             }
-            else if (unit.Equals("mm"))
+            else if ("mm".Equals(unit))
             {
                 scaleMultiplier = .001f;
             }

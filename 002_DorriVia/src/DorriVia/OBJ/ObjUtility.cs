@@ -30,8 +30,8 @@ namespace DorriVia.OBJ
             // Replace new model info with imported model info
             if (modelInfo != null)
             {
-                // An empty Scale keeps the default "mm".
-                if (!modelInfo.Scale.Equals(string.Empty))
+                // An empty or missing Scale keeps the default "mm".
+                if (!string.IsNullOrEmpty(modelInfo.Scale))
                 {
                     mi.Scale = modelInfo.Scale;
                 }
