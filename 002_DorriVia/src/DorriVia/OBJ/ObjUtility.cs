@@ -221,12 +221,13 @@ namespace DorriVia.OBJ
         }
 
         /// <summary>
-        /// yExtent is the full height, and the pivot is placed at half of it with x and z at zero.
+        /// yExtent is the full height, and the pivot is placed at half of it above floorHeight with
+        /// x and z at zero.
         /// </summary>
         public static void PlaceObjOnFloor(GameObject parentObj, float yExtent, float floorHeight = 0f)
         {
             var p = Vector3.zero;
-            p[1] += yExtent / 2;
+            p[1] += yExtent / 2 + floorHeight;
             parentObj.transform.position = p;
         }
 
