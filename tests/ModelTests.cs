@@ -222,7 +222,7 @@ namespace DorriVia.Tests
             target.OnModelUpdated(new EventPayload(updated));
             Is(90f, target.transform.eulerAngles.y);
             Is(V(0, 0.5f, 0), target.transform.position);
-            Is(V(-0.05f, 0.45f, -0.05f).magnitude * 2, target.scaleFactor);
+            Is(V(0.1f, 0.1f, 0.1f).magnitude, target.scaleFactor);   // its box's diagonal, not its distance from the origin
         }
 
         [Fact]

@@ -37,9 +37,9 @@ namespace DorriVia.OBJ
             {
                 ObjUtility.ApplyModelInfo(gameObject, vo.modelInfo);
 
-                // Needs a BoxCollider. For example, a bounds minimum of (-1,0,-1) gives 1.414 x 2,
-                // which is about 2.83.
-                scaleFactor = GetComponent<BoxCollider>().bounds.min.magnitude * 2;
+                // Needs a BoxCollider. The factor is the diagonal of its bounds, wherever the object
+                // stands: for example, extents of (1,1,1) give 1.732 x 2, which is about 3.46.
+                scaleFactor = GetComponent<BoxCollider>().bounds.extents.magnitude * 2;
             }
         }
 
