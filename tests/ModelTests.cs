@@ -2,6 +2,7 @@ using System;
 using System.Buffers.Binary;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
@@ -273,6 +274,13 @@ namespace DorriVia.Tests
             Assert.Equal(137, File.ReadAllBytes(path)[0]);   // a PNG
             Run(Utils.FileUtility.SaveFileFromURL(images + "none.png", "downloads", (www, p) => path = p));
             Assert.Equal(string.Empty, path);
+            string unnamed = Path.Combine(app.Data, ".png"), saved = null;   // a URL without a file name, dates with slashes
+            File.Copy(Path.Combine(app.Data, "downloads", "logo.png"), unnamed);
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("en-US");
+            try { Run(Utils.FileUtility.SaveFileFromURL("file://" + unnamed, "downloads", (www, p) => saved = p)); }
+            finally { CultureInfo.CurrentCulture = culture; }
+            Assert.Equal(137, File.ReadAllBytes(saved)[0]);
 
             Texture2D image = null;
             Run(Utils.FileUtility.LoadImageFromWWW(images + "logo.png", t => image = t));

@@ -11,7 +11,7 @@ namespace DorriVia.Utils
     {
         /// <summary>
         /// Calls back with null on a request error or when the texture cannot be read. The request
-        /// is only disposed on success.
+        /// is disposed in every case.
         /// </summary>
         public static IEnumerator LoadImageFromWWW(string storageUrl, Action<Texture2D> callback)
         {
@@ -24,15 +24,16 @@ namespace DorriVia.Utils
                 try
                 {
                     wwwTexture = ((DownloadHandlerTexture)www.downloadHandler).texture;
-                    www.Dispose();
                 }
                 catch
                 {
+                    www.Dispose();
                     callback(null);
                     yield break;
                 }
             }
 
+            www.Dispose();
             callback(wwwTexture);
             yield break;
         }
@@ -59,11 +60,11 @@ namespace DorriVia.Utils
 
                 string fileName = Path.GetFileNameWithoutExtension(url);
                 // URLs without a file name get a name built from the date and time, with ':', '.'
-                // and spaces removed.
+                // and '/' replaced and spaces removed.
                 if (fileName.Equals(string.Empty))
                 {
                     fileName = "file_" + DateTime.Today + "_" + DateTime.Now.TimeOfDay;
-                    fileName = fileName.Replace(':', '_').Replace('.', '_').Replace(" ", string.Empty);
+                    fileName = fileName.Replace(':', '_').Replace('.', '_').Replace('/', '_').Replace(" ", string.Empty);
                 }
 
                 // Query strings in the URL are not stripped, so they can end up in the name and
