@@ -22,14 +22,14 @@ namespace DorriVia.Utils
             int screenWidth = Screen.width;
             int screenHeight = Screen.height;
 
-            if (screenWidth > screenHeight)
+            if (screenWidth * 3 > screenHeight * 4)
             {
                 screenWidth = (int)((float)screenHeight * 4f / 3f);
             }
             else
             {
-                // Portrait or square screens keep the width and cut the height, so 1080x1920 crops
-                // to 1080x810.
+                // Screens no wider than 4:3 (portrait, square, 5:4) keep the width and cut the
+                // height, so 1080x1920 crops to 1080x810 and 1280x1024 to 1280x960.
                 screenHeight = (int)((float)screenWidth * 3f / 4f);
             }
 
@@ -40,6 +40,7 @@ namespace DorriVia.Utils
 
             TextureScale.Bilinear(screenImage, textureWidth, textureHeight);
             byte[] imageBytes = screenImage.EncodeToPNG();
+            GameObject.Destroy(screenImage);
             yield return null;
 
             callback(imageBytes);
@@ -79,7 +80,7 @@ namespace DorriVia.Utils
 
             BasicsApp.root.StartCoroutine(WaitForSeconds(() =>
             {
-                finalPath = Path.Combine(path) + filename + ".png";
+                finalPath = Path.Combine(path, filename + ".png");
                 ScreenCapture.CaptureScreenshot(finalPath);
 
                 BasicsApp.root.StartCoroutine(WaitForSeconds(() =>
