@@ -199,5 +199,7 @@ namespace UnityEngine
             : transfer.code >= 400 ? transfer.code + " " + transfer.reason : null;
         public byte[] bytes => isDone ? transfer.body : System.Array.Empty<byte>();
         public string text => Networking.Transfer.Text(bytes);
+
+        public void Dispose() { }
     }
 }

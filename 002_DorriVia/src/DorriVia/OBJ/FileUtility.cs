@@ -40,6 +40,7 @@ namespace DorriVia.OBJ {
             yield return www;
 
             if (www.error != null) {
+                www.Dispose();
                 www = new WWW("file://" + path);
                 yield return www;
 
@@ -78,8 +79,9 @@ namespace DorriVia.OBJ {
                 yield return GetWWWFromPath(keyValue.Value, (www) => {
                     if (www.error == null) {
                         // Textures are keyed by file name only, so the keys can match names
-                        // referenced in the MTL file.
-                        textureWWW.Add(Path.GetFileName(keyValue.Key), www.bytes);
+                        // referenced in the MTL file; a later texture of the same name replaces
+                        // the earlier one.
+                        textureWWW[Path.GetFileName(keyValue.Key)] = www.bytes;
                     }
                 });
             }
