@@ -64,6 +64,11 @@ namespace DorriVia.Tests
             {
                 UntilItems(V.guestRoomContainer, Premium);
                 guest = DorriViaApp.root.sessionController.Guest.Id;
+                // A customer whose location is a single word.
+                Showroom first = V.guestRoomContainer.transform.GetChild(0).GetComponent<ShowroomItemController>().showroom;
+                UnityEngine.Object.Instantiate(V.showroomViewPrefab, V.guestRoomContainer.transform).GetComponent<ShowroomItemController>().showroom =
+                    new Showroom { Name = "Nordhaus Lager", Customer = new Customer { Location = "Hamburg" }, Thumb = first.Thumb };
+                UntilItems(V.guestRoomContainer, Premium.Append("Nordhaus Lager (Hamburg) +").ToArray());
             }
             using (new AppRun(portal.Url, data))
             {
@@ -172,6 +177,8 @@ namespace DorriVia.Tests
             Assert.False(account.activeSelf);
             Click(V.guestRoomContainer.transform.GetChild(0));
             UntilItems(V.exhibitContainer, "Sofa Alster +", "Sessel Elbe +");
+            AppRun.Do("click MainCanvas/RoomMenu/ExhibitContainer/ExhibitItem(Clone)");
+            Until(() => V.currentLogo.sprite != null);
             Login("anna-secret");
             UntilItems(V.userRoomContainer, "Holzkontor Entwuerfe (Leipzig) +");
             Assert.True(account.activeSelf);
@@ -185,9 +192,13 @@ namespace DorriVia.Tests
             Assert.False(V.userRoomParent.activeSelf);
             Assert.Equal("Willkommen", V.exhibitName.text);
             Assert.True(welcomePreview());
+            Assert.Null(V.currentLogo.sprite);
+            Assert.NotNull(V.previewImage);
             Assert.False(account.activeSelf);
             Click(V.guestRoomContainer.transform.GetChild(0));
             UntilItems(V.exhibitContainer, "Sofa Alster +", "Sessel Elbe +");
+            AppRun.Do("click MainCanvas/RoomMenu/ExhibitContainer/ExhibitItem(Clone)");
+            Until(() => V.currentLogo.sprite != null);
         }
 
         [Fact]

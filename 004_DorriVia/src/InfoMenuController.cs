@@ -45,7 +45,7 @@ namespace DorriVia
 			DorriViaApp.root.view.objectDescription.text = string.Empty;
 
 			StopAllCoroutines();
-			DorriViaApp.root.view.previewImage = null;
+			DorriViaApp.root.view.currentLogo.sprite = null;
 			Setup3DPreview(DorriViaApp.root.view.welcomeOBJ);
 		}
 

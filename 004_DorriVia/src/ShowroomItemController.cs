@@ -36,15 +36,16 @@ namespace DorriVia
 		private void SetupRoom()
 		{
 			_showroomName.text = showroom.Name;
-			// Shows the second space-separated word of the location; a location with no space
-			// throws here.
-			_subText.text = showroom.Customer.Location.Split(' ')[1];
+			// Shows the second space-separated word of the location, or its only word.
+			string[] location = showroom.Customer.Location.Split(' ');
+			_subText.text = location.Length > 1 ? location[1] : location[0];
 
 			InitThumbnail();
 		}
 
 		/// <summary>
-		/// A failed load starts a new load at once, with no delay and no limit.
+		/// A failed load starts a new load after 3 seconds; the loading circle stays until a
+		/// texture arrives.
 		/// </summary>
 		private void InitThumbnail()
 		{
@@ -55,12 +56,12 @@ namespace DorriVia
 				{
 					_thumb.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
 					_thumb.color = new Color(1, 1, 1);
+					_loadingCircle.SetActive(false);
 				}
 				else
 				{//load thumbnail again
-					InitThumbnail();
+					StartCoroutine(AppUtility.WaitForSeconds(InitThumbnail, 3));
 				}
-				_loadingCircle.SetActive(false);
 			}));
 		}
 	}
