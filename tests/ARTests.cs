@@ -51,6 +51,12 @@ namespace DorriVia.Tests
             AppRun.Do("click ViewModeButton", "wait 0.5");
             Assert.False(AR.arCamera.enabled || AR.spriteCamera.enabled);
             Assert.True(DorriViaApp.root.view.mainCamera.enabled && BasicsApp.root.cameraController.controllable);
+            // Set up with no model (the AR copy's place): it takes the AR copy once one is there.
+            QualityController quality = DorriViaApp.root.qualityController;
+            quality.SetupQualityController(AR.arCamera, null);
+            Player.Frame();
+            Assert.Same(AR.arCamera, quality.currentCamera);
+            Assert.Same(ARModule.currentViewObject, quality.viewObject);
             AppRun.Do("click ViewModeButton", "wait 0.5");
             Assert.Equal(new object[] { true, false, true }, switched);
             Assert.Single(popups, "FLOORSEARCH");

@@ -32,8 +32,10 @@ namespace DorriVia
 			}
 			if (viewObject == null)
 			{
-				waitingRoutine = StartCoroutine(WaitForNotNull(viewObject, () =>
+				// A null view object is the AR copy not made yet: waits for ARModule's current one.
+				waitingRoutine = StartCoroutine(WaitForNotNull(() => ARModule.currentViewObject, () =>
 				{
+					viewObject = ARModule.currentViewObject;
 					this.currentCamera = currentCamera;
 					this.viewObject = viewObject;
 					// The margin is twice the largest side: a model of size 1×3×2 gives 6.
@@ -74,11 +76,11 @@ namespace DorriVia
 			}
 		}
 
-		private IEnumerator WaitForNotNull(Object obj, System.Action callback)
+		private IEnumerator WaitForNotNull(System.Func<Object> obj, System.Action callback)
 		{
 			yield return new WaitUntil(() =>
 			{
-				return obj != null;
+				return obj() != null;
 			});
 
 			callback.Invoke();
