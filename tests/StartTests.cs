@@ -69,6 +69,11 @@ namespace DorriVia.Tests
             Player.Frames(2);
             Assert.Equal(cell.x, item.GetComponent<RectTransform>().sizeDelta.x);
             Assert.Equal(cell.y, item.GetComponent<LayoutElement>().minHeight);
+            // Cells twice as tall as wide, three columns: a third of the width each, the ratio kept.
+            var grid = new GameObject("Grid", typeof(RectTransform), typeof(GridLayoutGroup), typeof(GridLayoutScaler));
+            grid.GetComponent<GridLayoutGroup>().cellSize = new Vector2(100, 200);
+            Player.Frame();
+            Assert.Equal(new Vector2(Screen.width / 3f, Screen.width * 2 / 3f), grid.GetComponent<GridLayoutGroup>().cellSize);
         }
 
         [Fact]

@@ -27,12 +27,11 @@ namespace DorriVia
             float width = BasicsApp.root.mainCanvas.GetComponent<RectTransform>().rect.width; // Get the width of the main canvas
             originalCellSize = GetComponent<GridLayoutGroup>().cellSize;
             float sizeRatio = originalCellSize.y / originalCellSize.x; // Height/width ratio
-            // The canvas width is multiplied by height/width, for example 1080 * (200/100) / 3 =
-            // 720.
-            float newWidth = width * sizeRatio / columns; // Calculate the new cell width
+            // The columns share the canvas width, for example 1080 / 3 = 360.
+            float newWidth = width / columns; // Calculate the new cell width
 
-            // The height keeps the original ratio: 200 * 720 / 100 = 1440.
-            var newSize = new Vector2(newWidth, originalCellSize.y * newWidth / originalCellSize.x);
+            // The height keeps the original ratio: 360 * (200/100) = 720.
+            var newSize = new Vector2(newWidth, newWidth * sizeRatio);
 
             GetComponent<GridLayoutGroup>().cellSize = newSize; // Calculate the new height and assign it with newWidth to the cellSize of the GridLayout
             // Runs only once at Start, so later canvas resizes aren't picked up.
