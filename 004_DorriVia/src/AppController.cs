@@ -254,15 +254,15 @@ namespace DorriVia
 			{
 				foreach (string filePath in urlFilePaths)
 				{
-					if (Path.GetExtension(filePath).Equals(".obj"))
+					if (Path.GetExtension(filePath).Equals(".obj", System.StringComparison.OrdinalIgnoreCase))
 					{
 						obj = filePath;
 					}
-					else if (Path.GetExtension(filePath).Equals(".mtl"))
+					else if (Path.GetExtension(filePath).Equals(".mtl", System.StringComparison.OrdinalIgnoreCase))
 					{
 						mtl = filePath;
 					}
-					else if (Path.GetExtension(filePath).Equals(".json"))
+					else if (Path.GetExtension(filePath).Equals(".json", System.StringComparison.OrdinalIgnoreCase))
 					{
 						json = filePath;
 					}
@@ -322,8 +322,11 @@ namespace DorriVia
 		private void OnBrararioAPPBackButtonClicked(EventPayload payload)
 		{
 			// Sends the app to the background instead of closing it.
-			AndroidJavaObject currentActivity = new AndroidJavaClass("com.unity3d.player.UnityPlayer").GetStatic<AndroidJavaObject>("currentActivity");
-			currentActivity.Call<bool>("moveTaskToBack", true);
+			using (AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+			using (AndroidJavaObject currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity"))
+			{
+				currentActivity.Call<bool>("moveTaskToBack", true);
+			}
 		}
 
 		private IEnumerator WaitForStart(System.Action callback)
