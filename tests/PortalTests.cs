@@ -4,6 +4,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
 using Microsoft.Extensions.Hosting;
 using StandIn;
 using TMPro;
@@ -253,6 +255,47 @@ namespace DorriVia.Tests
             }
             Assert.Equal("Unauthorized", Read("wrong-key").ResponseStatus.ErrorCode);
             Assert.True(Read("YOUR_API_KEY").Success);
+        }
+
+        [Fact]
+        public void ListReadsReportAPlainTextErrorPageAsAFailure()
+        {
+            // A gateway in front of the portal that answers every request with an HTML 502.
+            var gateway = new TcpListener(IPAddress.Loopback, 0);
+            gateway.Start();
+            _ = Task.Run(async () =>
+            {
+                while (true)
+                {
+                    using TcpClient client = await gateway.AcceptTcpClientAsync();
+                    NetworkStream stream = client.GetStream();
+                    await stream.ReadAsync(new byte[8192]);
+                    await stream.WriteAsync(Encoding.ASCII.GetBytes("HTTP/1.1 502 Bad Gateway\r\nContent-Type: text/html\r\nContent-Length: 16\r\nConnection: close\r\n\r\n<h1>Gateway</h1>"));
+                }
+            });
+            using var app = new AppRun();
+            string url = "http://127.0.0.1:" + ((IPEndPoint)gateway.LocalEndpoint).Port;
+            var guest = new GuestSession(new Connection(url), "YOUR_API_KEY");
+            var user = new UserSession(new Connection(url));
+            var raised = new List<Result>();
+            Session.requestError = raised.Add;
+            try
+            {
+                Result[] results =
+                {
+                    Run(done => new GuestReadsExhibitsByShowroom { ShowroomId = 1 }.Execute(guest, (r, _) => done(r))),
+                    Run(done => new GuestReadsShowroomsByRealm { RealmId = "default" }.Execute(guest, (r, _) => done(r))),
+                    Run(done => new GuestReadsShowroomsByCustomer { CustomerId = "holzkontor" }.Execute(guest, (r, _) => done(r))),
+                    Run(done => new ReadShowroomsByUserSelf().Execute(user, (r, _) => done(r))),
+                };
+                Assert.All(results, r => Assert.Equal((false, "Unbekannt"), (r.Success, r.ResponseStatus.ErrorCode)));
+                Assert.All(results, r => Assert.Contains(r, raised));
+            }
+            finally
+            {
+                Session.requestError = null;
+                gateway.Stop();
+            }
         }
 
         [Fact]

@@ -18,9 +18,8 @@ namespace WelriRex.Requests
 
             return session.Send(request, (result) =>
             {
-                // Parses even on failure. An error body then gives an object with a null list, or
-                // throws on non-JSON.
-                MultipleExhibits exhibits = MultipleExhibits.FromJson(request.downloadHandler.text);
+                // Parsed only on success. A failed call passes null, whatever its error body.
+                MultipleExhibits exhibits = result.Success ? MultipleExhibits.FromJson(request.downloadHandler.text) : null;
                 callback(result, exhibits);
             });
         }

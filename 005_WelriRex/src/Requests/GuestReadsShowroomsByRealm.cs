@@ -16,8 +16,8 @@ namespace WelriRex.Requests
 
             return session.Send(request, (result) =>
             {
-                // Parsed regardless of success.
-                MultipleShowrooms showrooms = MultipleShowrooms.FromJson(request.downloadHandler.text);
+                // Parsed only on success. A failed call passes null, whatever its error body.
+                MultipleShowrooms showrooms = result.Success ? MultipleShowrooms.FromJson(request.downloadHandler.text) : null;
                 callback(result, showrooms);
             });
         }
