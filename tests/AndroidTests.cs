@@ -86,6 +86,14 @@ namespace DorriVia.Tests
         }
 
         [Fact]
+        public void AnAccountWithoutSigningYetHoldsNoSigning()
+        {
+            using var app = new AppRun();
+            Assert.True(new LocalUserAccount("de.teltedex", "").CreateLocalAccount("anna@example.com"));
+            Assert.Null(Stored());
+        }
+
+        [Fact]
         public void ShareHidesTheCanvasesForTheScreenshotThenOffersItToTheChooser()
         {
             using var app = new AppRun();

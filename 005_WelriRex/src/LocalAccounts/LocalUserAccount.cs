@@ -41,9 +41,9 @@ namespace WelriRex.LocalAccounts
                 wrapper = new Wrapper(keychainGroup);
             }
 
-            // The bearer token decides whether a stored signing exists. An empty token yields
-            // null.
-            if (wrapper.GetLocalAccountValue("signing_bearertoken", accountType).Length > 0)
+            // The bearer token decides whether a stored signing exists. An empty or never set
+            // token yields null.
+            if (!string.IsNullOrEmpty(wrapper.GetLocalAccountValue("signing_bearertoken", accountType)))
             {
                 result = new Signing();
                 // Throws if the user id is not stored as a number.
