@@ -29,9 +29,9 @@ namespace WelriRex
         /// </summary>
         public override bool HasAuth()
         {
-            // An empty guest id means the request is sent unsigned, with no guest or hash
-            // parameters.
-            return _privateKey != null && _guestId != string.Empty;
+            // An empty or unset guest id means the request is sent unsigned, with no guest or
+            // hash parameters.
+            return _privateKey != null && !string.IsNullOrEmpty(_guestId);
         }
 
         /// <summary>

@@ -70,7 +70,7 @@ namespace WelriRex
 
         /// <summary>
         /// Meant to run as a coroutine. The callback runs exactly once, after the request
-        /// completes.
+        /// completes; the request is disposed after it.
         /// </summary>
         public IEnumerator Send(UnityWebRequest request, ResponseCallback callback)
         {
@@ -94,6 +94,7 @@ namespace WelriRex
                 Result result = new(true, string.Empty);
                 callback(result);
             }
+            request.Dispose();
         }
 
         public abstract bool HasAuth();

@@ -132,10 +132,10 @@ namespace WelriRex.LocalAccounts
         {
             try
             {
-                AndroidJavaClass player = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-                AndroidJavaObject activity = player.GetStatic<AndroidJavaObject>("currentActivity");
+                using AndroidJavaClass player = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+                using AndroidJavaObject activity = player.GetStatic<AndroidJavaObject>("currentActivity");
 
-                AndroidJavaClass accountManagerClazz = new AndroidJavaClass("android.accounts.AccountManager");
+                using AndroidJavaClass accountManagerClazz = new AndroidJavaClass("android.accounts.AccountManager");
                 AndroidJavaObject accountManager = accountManagerClazz.CallStatic<AndroidJavaObject>("get", activity);
                 return accountManager;
             }
