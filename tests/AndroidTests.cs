@@ -66,6 +66,9 @@ namespace DorriVia.Tests
                 Assert.Equal(0, logins());
                 Assert.Null(Session.User);
                 Assert.False(V.userRoomParent.activeSelf);
+                // An account made again holds no signing until one is stored.
+                Assert.True(new LocalUserAccount("de.teltedex", "").CreateLocalAccount("anna@example.com"));
+                Assert.Null(Stored());
             }
         }
 
@@ -83,14 +86,6 @@ namespace DorriVia.Tests
             }
             using (new AppRun(portal.Url, data))
                 Until(() => Session.User?.PrimaryEmail == "anna@example.com" && V.accountEmail.text == "anna@example.com");
-        }
-
-        [Fact]
-        public void AnAccountWithoutSigningYetHoldsNoSigning()
-        {
-            using var app = new AppRun();
-            Assert.True(new LocalUserAccount("de.teltedex", "").CreateLocalAccount("anna@example.com"));
-            Assert.Null(Stored());
         }
 
         [Fact]
