@@ -109,7 +109,8 @@ namespace DorriVia.Tests
             using var app = new AppRun();
             var finished = Count("URLStartFinished");
             List<string> imported = null;
-            BasicsApp.root.appEventManager.AddListener("URLStart", p => imported = p.GetPayloadData<List<string>>());
+            int imports = 0;
+            BasicsApp.root.appEventManager.AddListener("URLStart", p => { imported = p.GetPayloadData<List<string>>(); imports++; });
             AppRun.Do("pause", "resume");
             Assert.Equal(1, finished());
             Assert.Null(imported);
@@ -134,6 +135,9 @@ namespace DorriVia.Tests
 
             AppRun.Do("click AppBackButton");
             Assert.True(AppRun.Logged("moveTaskToBack(True)"));
+            // Back in the app later: the shared files were handled once, so they are not imported again.
+            AppRun.Do("resume");
+            Assert.Equal((1, 2), (imports, finished()));
         }
 
         [Fact]

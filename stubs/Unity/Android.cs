@@ -89,7 +89,7 @@ namespace StandIn
             raw.Clear();
         }
 
-        /// <summary>`intent FILE…`: another app shares these files; the intent's "files" extra holds their content URIs until the next share.</summary>
+        /// <summary>`intent FILE…`: another app shares these files; the intent's "files" extra holds their content URIs until the next share or removeExtra.</summary>
         internal static void Share(string[] files)
         {
             AndroidJavaObject[] uris = files.Select(f => J(ContentPrefix + string.Join("/", Path.GetFullPath(f).Split('/').Select(Uri.EscapeDataString)), "android.net.Uri")).ToArray();
@@ -207,6 +207,7 @@ namespace StandIn
                 case "android.content.Intent.setAction/1": ((IntentData)v).action = (string)a[0]; return self;
                 case "android.content.Intent.setType/1": ((IntentData)v).type = (string)a[0]; return self;
                 case "android.content.Intent.putExtra/2": ((IntentData)v).extras[(string)a[0]] = a[1]; return self;
+                case "android.content.Intent.removeExtra/1": ((IntentData)v).extras.Remove((string)a[0]); return VoidResult;
                 case "android.content.Intent.getParcelableArrayExtra/1":
                     return ((IntentData)v).extras.TryGetValue((string)a[0], out object extra) && extra is AndroidJavaObject array && array.value is AndroidJavaObject[] ? array : null;
                 case "android.net.Uri.toString/0": return (string)v;

@@ -36,7 +36,8 @@ namespace DorriVia.Utils
 
         /// <summary>
         /// Copies each Uri in the intent's "files" extra into persistentDataPath/AldeTraImport and
-        /// returns the local paths. Files with the same name overwrite each other. Android only.
+        /// returns the local paths. The extra is removed once read, so a later resume does not
+        /// import the same files again. Files with the same name overwrite each other. Android only.
         /// </summary>
         public static System.Collections.Generic.List<string> GetIntentObjPath()
         {
@@ -48,6 +49,7 @@ namespace DorriVia.Utils
             AndroidJavaObject intent = activity.Call<AndroidJavaObject>("getIntent");
 
             var parcelableArray = intent.Call<AndroidJavaObject[]>("getParcelableArrayExtra", "files");
+            intent.Call("removeExtra", "files");
 
             //get Java class for cast()
             AndroidJavaClass clsClass = new AndroidJavaClass("java.lang.Class");
