@@ -39,6 +39,16 @@ namespace DorriVia.Tests
                 Assert.False(Find("TutorialPanel").activeInHierarchy);
                 Assert.DoesNotContain("trigger", Player.Show(Find("TabletHands")));
             }
+            // Without a writable Localization folder (as on Android) the built-in table is used all the same.
+            string folder = Path.Combine(Application.streamingAssetsPath, "Localization");
+            typeof(StringTable).GetField("currentDictionary", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            Directory.Move(folder, folder + ".away");
+            try
+            {
+                using (new AppRun())
+                    Assert.Equal("SHOWROOMS", Find("MainCanvas/RoomMenu/Title").GetComponent<TMP_Text>().text);
+            }
+            finally { Directory.Move(folder + ".away", folder); }
         }
 
         [Fact]

@@ -27,7 +27,7 @@ public class StringTable : MonoBehaviour {
         }
 
         // Without any Localization resources, the built-in English table is used and also stored
-        // as JSON.
+        // as JSON where the folder allows it.
         if (textAssets.Length == 0 || textAssets == null) {
 
             var defaultLanguage = new LanguageConfig {
@@ -77,11 +77,15 @@ public class StringTable : MonoBehaviour {
 
             var jsonString = JsonConvert.SerializeObject(defaultLanguage);
 
-            // Fails if the Localization folder does not exist or is not writable; on Android the
-            // streaming assets path lies inside the package.
-            StreamWriter writer = new StreamWriter(path + "/defaultLanguage.json");
-            writer.Write(jsonString);
-            writer.Close();
+            // The Localization folder may be missing or read-only (on Android the streaming assets
+            // path lies inside the package); the built-in table is used all the same.
+            try {
+                StreamWriter writer = new StreamWriter(path + "/defaultLanguage.json");
+                writer.Write(jsonString);
+                writer.Close();
+            } catch (Exception e) {
+                Debug.Log("Could not write defaultLanguage.json: " + e.Message);
+            }
 
             this.allLanguageFiles.Add(defaultLanguage);
 
