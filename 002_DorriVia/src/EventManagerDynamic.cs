@@ -90,10 +90,11 @@ public class EventManagerDynamic : MonoBehaviour
 
     void Awake()
     {
-        // Awake replaces the dictionary, so listeners must be added after this manager's Awake or
-        // they are dropped. Duplicate and empty names in eventList are skipped by
+        // The dictionary made by the field initializer is kept, so listeners added before this
+        // manager's Awake stay. Duplicate and empty names in eventList are skipped by
         // CreateEventFromString.
-        eventDictionary = new Dictionary<string, MyDynamicUnityEvent>(); //Base setup to initialize dictionary
+        if (eventDictionary == null)
+            eventDictionary = new Dictionary<string, MyDynamicUnityEvent>(); //Base setup to initialize dictionary
         foreach (string i in eventList)
         {
             CreateEventFromString(i);
@@ -294,7 +295,7 @@ public class EventManagerDynamic : MonoBehaviour
         // the inspector are not shown.
         foreach (UnityAction<EventPayload> i in ev.GetAllListeners())
         {
-            Debug.Log("Executing " + i.Target.ToString());
+            Debug.Log("Executing " + (i.Target ?? i.Method.DeclaringType).ToString());
         }
     }    
 }
