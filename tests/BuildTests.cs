@@ -68,6 +68,25 @@ namespace DorriVia.Tests
             Assert.Null(new EventPayload("text").GetPayloadData<ViewObject>());
             Assert.Throws<System.InvalidCastException>(() => new EventPayload("text").GetPayloadData<ViewObject>(true));
             Object.DestroyImmediate(manager.gameObject);
+
+            // Awake is not ordered between objects: a toggle that wakes before its manager still hears
+            // it, and one that drops its listener while disabled toggles once per event.
+            var scene = new GameObject("scene");
+            scene.SetActive(false);
+            var toggleObject = new GameObject("toggle");
+            toggleObject.transform.SetParent(scene.transform);
+            var toggle = toggleObject.AddComponent<OnEventToggle>();
+            typeof(EventManagerComponent).GetField("removeListenerOnDisabled", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(toggle, true);
+            var late = new GameObject("late");
+            late.transform.SetParent(scene.transform);
+            (toggle.eventManager = late.AddComponent<EventManagerDynamic>()).eventList.Add("Toggle");
+            toggle.eventName = "Toggle";
+            int heard = 0;
+            toggle.actionsToTrigger.AddListener(_ => heard++);
+            scene.SetActive(true);
+            toggle.eventManager.Trigger("Toggle");
+            Assert.Equal((1, false), (heard, toggleObject.activeSelf));
+            Object.DestroyImmediate(scene);
         }
 
         [Fact]

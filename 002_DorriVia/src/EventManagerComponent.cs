@@ -36,9 +36,11 @@ public class EventManagerComponent : MonoBehaviour
 
     protected virtual void Awake()
     {
-        // TriggerFunction is registered on actionsToTrigger, so every payload from the manager
-        // reaches both the inspector actions and the override.
-        actionsToTrigger.AddListener(TriggerFunction);
+        // TriggerFunction is registered on actionsToTrigger (by OnEnable when
+        // removeListenerOnDisabled is set), so every payload from the manager reaches both the
+        // inspector actions and the override.
+        if (!removeListenerOnDisabled)
+            actionsToTrigger.AddListener(TriggerFunction);
         // With no manager assigned, this component never hears eventName and only direct calls to
         // actionsToTrigger reach it.
         if(eventManager != null)
@@ -70,6 +72,12 @@ public class EventManagerComponent : MonoBehaviour
         {
             actionsToTrigger.RemoveListener(TriggerFunction);
         }
+    }
+
+    protected virtual void OnDestroy()
+    {
+        if (eventManager != null)
+            eventManager.RemoveListener(eventName, TriggerActions);
     }
 
     /// <summary>
