@@ -104,7 +104,7 @@ namespace StandIn
         static readonly AndroidJavaObject activity = J(null, Activity);
         static readonly string[] classes = { "android.os.Build$VERSION", "android.os.StrictMode", "android.content.Intent", "android.net.Uri",
             "com.unity3d.player.UnityPlayer", "java.lang.Class", "android.accounts.AccountManager", "android.accounts.Account",
-            "java.io.File", "java.io.FileOutputStream", "android.graphics.Rect" };
+            "java.io.File", "java.io.FileOutputStream", "android.graphics.Rect", "java.nio.channels.Channels" };
 
         internal class IntentData
         {
@@ -179,6 +179,8 @@ namespace StandIn
                     ((IntentData)chooser.value).extras["android.intent.extra.INTENT"] = a[0];
                     ((IntentData)chooser.value).extras["android.intent.extra.TITLE"] = (string)a[1];
                     return chooser;
+                // As in Java, the channel of a plain FileInputStream is its own FileChannel.
+                case "java.nio.channels.Channels.newChannel/1": return J(Of(a[0], "java.io.FileInputStream"), "java.nio.channels.FileChannel");
                 case "java.lang.Class.forName/1": return J(Class((string)a[0]), "java.lang.Class");
                 case "android.accounts.AccountManager.get/1": Of(a[0], Activity); return J(null, "android.accounts.AccountManager");
                 default: throw NoMember(cls, method);
@@ -218,7 +220,6 @@ namespace StandIn
                 case "android.content.ContentResolver.openFileDescriptor/2": _ = (string)a[1]; return J(SharedFile(a[0]), "android.os.ParcelFileDescriptor");
                 case "android.content.ContentResolver.openInputStream/1": return J(SharedFile(a[0]), "java.io.FileInputStream");
                 case "android.os.ParcelFileDescriptor.getStatSize/0": return new FileInfo((string)v).Length;
-                case "java.io.FileInputStream.getChannel/0":
                 case "java.io.FileOutputStream.getChannel/0": return J(v, "java.nio.channels.FileChannel");
                 case "java.nio.channels.FileChannel.transferFrom/3":
                 {

@@ -87,10 +87,11 @@ namespace DorriVia.Utils
                         AndroidJavaObject iStream = contentResolver.Call<AndroidJavaObject>("openInputStream", uri);
                         AndroidJavaObject outFile = new AndroidJavaObject("java.io.File", path);
                         AndroidJavaObject outStream = new AndroidJavaObject("java.io.FileOutputStream", outFile);
-                        AndroidJavaObject inChann = iStream.Call<AndroidJavaObject>("getChannel");
+                        // A stream channel also reads a provider whose file is not a regular file (a pipe).
+                        AndroidJavaObject inChann = new AndroidJavaClass("java.nio.channels.Channels").CallStatic<AndroidJavaObject>("newChannel", iStream);
                         AndroidJavaObject outChann = outStream.Call<AndroidJavaObject>("getChannel");
-                        // Copies getStatSize bytes in one call; an unknown size is reported as -1.
-                        outChann.Call<long>("transferFrom", inChann, 0L, size);
+                        // Copies getStatSize bytes in one call; an unknown size (-1) copies up to the end of the stream.
+                        outChann.Call<long>("transferFrom", inChann, 0L, size < 0 ? long.MaxValue : size);
 
                         inChann.Call("close");
                         outChann.Call("close");
