@@ -4,7 +4,11 @@ using UnityEngine;
 namespace DorriVia.Utils {
     public class ShareWrapper : MonoBehaviour {
 
-        string persistentDataPath = "file://" + Application.persistentDataPath + "/";
+        string persistentDataPath;
+
+        void Awake() {
+            persistentDataPath = "file://" + Application.persistentDataPath + "/";
+        }
 
         public void ShareScreenshot(Action callback, string screenshotName = "screenshot") {
             AppUtility.CaptureLocalScreenshot(screenshotName, (finalPath) => {
