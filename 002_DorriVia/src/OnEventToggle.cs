@@ -46,8 +46,7 @@ public class OnEventToggle : EventManagerComponent
 	{
 		startDisabled = false;
 
-		// This is false when a parent is inactive, so in that case the object activates itself.
-		bool state = gameObject.activeInHierarchy;
+		bool state = gameObject.activeSelf;
 		gameObject.SetActive(!state);
 		initialState = state;
 	}
