@@ -28,8 +28,6 @@ namespace DorriVia.Utils
 
         private static int GetLastNonWhitespaceIndex(StringBuilder str)
         {
-            // An all-space string returns Length-1 here and 0 from the first-index search, so it
-            // is left unchanged.
             int index = str.Length - 1;
 
             for (int i = str.Length - 1; i >= 0; i--)
@@ -46,7 +44,8 @@ namespace DorriVia.Utils
 
         private static int GetFirstNonWhitespaceIndex(StringBuilder str)
         {
-            int index = 0;
+            // An all-space string gives its length, so Trim removes all of it.
+            int index = str.Length;
 
             for (int i = 0; i < str.Length; i++)
             {
