@@ -138,6 +138,14 @@ namespace DorriVia.Tests
             // Back in the app later: the shared files were handled once, so they are not imported again.
             AppRun.Do("resume");
             Assert.Equal((1, 2), (imports, finished()));
+
+            // A shared file is stored under its own name, also with an umlaut.
+            string chair = Path.Combine(AppRun.NewDataFolder(), "Stuhl_grün.obj");
+            File.Copy(box + ".obj", chair);
+            var shown = ARModule.currentViewObject;
+            AppRun.Do("intent " + chair, "wait 1");
+            Assert.Equal(new[] { Path.Combine(app.Data, "AldeTraImport/Stuhl_grün.obj") }, imported);
+            Assert.NotSame(shown, ARModule.currentViewObject);
         }
 
         [Fact]

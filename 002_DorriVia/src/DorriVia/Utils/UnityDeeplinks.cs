@@ -61,7 +61,8 @@ namespace DorriVia.Utils
                     // Parcelables are cast to android.net.Uri through reflection, since a typed
                     // array cannot be requested.
                     AndroidJavaObject uri = clsClass.CallStatic<AndroidJavaObject>("forName", "android.net.Uri").Call<AndroidJavaObject>("cast", currentParcel);
-                    string uriPath = uri.Call<string>("toString");
+                    // Decoded, so a name with a space or an umlaut is stored under that name.
+                    string uriPath = Uri.UnescapeDataString(uri.Call<string>("toString"));
                     AndroidJavaObject parc = contentResolver.Call<AndroidJavaObject>("openFileDescriptor", uri, "r");
 
                     if (parc == null)
