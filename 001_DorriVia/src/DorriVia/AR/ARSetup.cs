@@ -56,6 +56,7 @@ namespace DorriVia.AR
         {
             var checkTask = Session.CheckApkAvailability();
             yield return checkTask.WaitForCompletion();
+            AsyncTask<ApkInstallationStatus> installTask = null;
 
             switch (checkTask.Result)
             {
@@ -68,19 +69,13 @@ namespace DorriVia.AR
                 case ApkAvailabilityStatus.SupportedNotInstalled:
                     {
                         Debug.Log("Supported, not installed, requesting installation");
-                        var installTask = Session.RequestApkInstallation(false);
-                        yield return installTask.WaitForCompletion();
-                        if (installTask.Result == ApkInstallationStatus.Success)
-                            yield return CheckCompatibility();
+                        installTask = Session.RequestApkInstallation(false);
                     }
                     break;
                 case ApkAvailabilityStatus.SupportedApkTooOld:
                     {
                         Debug.Log("Supported apk too old");
-                        var installTask = Session.RequestApkInstallation(false);
-                        yield return installTask.WaitForCompletion();
-                        if (installTask.Result == ApkInstallationStatus.Success)
-                            yield return CheckCompatibility();
+                        installTask = Session.RequestApkInstallation(false);
                     }
                     break;
                 case ApkAvailabilityStatus.UnknownTimedOut:
@@ -103,6 +98,13 @@ namespace DorriVia.AR
                         Debug.Log("Unsupported Device Not Capable");
                     }
                     break;
+            }
+
+            if (installTask != null)
+            {
+                yield return installTask.WaitForCompletion();
+                if (installTask.Result == ApkInstallationStatus.Success)
+                    yield return CheckCompatibility();
             }
 
             // Any status that did not end in support finishes the check without it.
