@@ -235,6 +235,8 @@ namespace StandIn
                     }
                 }
                 case "android.os.ParcelFileDescriptor.close/0":
+                case "java.io.FileInputStream.close/0":
+                case "java.io.FileOutputStream.close/0":
                 case "java.nio.channels.FileChannel.close/0": return VoidResult;
 
                 case "android.accounts.AccountManager.addAccountExplicitly/3":

@@ -85,20 +85,30 @@ namespace DorriVia.Utils
 
                         path += "/" + fileName + extension;
 
-                        AndroidJavaObject iStream = contentResolver.Call<AndroidJavaObject>("openInputStream", uri);
-                        AndroidJavaObject outFile = new AndroidJavaObject("java.io.File", path);
-                        AndroidJavaObject outStream = new AndroidJavaObject("java.io.FileOutputStream", outFile);
-                        // A stream channel also reads a provider whose file is not a regular file (a pipe).
-                        AndroidJavaObject inChann = new AndroidJavaClass("java.nio.channels.Channels").CallStatic<AndroidJavaObject>("newChannel", iStream);
-                        AndroidJavaObject outChann = outStream.Call<AndroidJavaObject>("getChannel");
-                        // Copies getStatSize bytes in one call; an unknown size (-1) copies up to the end of the stream.
-                        outChann.Call<long>("transferFrom", inChann, 0L, size < 0 ? long.MaxValue : size);
+                        AndroidJavaObject iStream = null;
+                        AndroidJavaObject outStream = null;
+                        try
+                        {
+                            iStream = contentResolver.Call<AndroidJavaObject>("openInputStream", uri);
+                            AndroidJavaObject outFile = new AndroidJavaObject("java.io.File", path);
+                            outStream = new AndroidJavaObject("java.io.FileOutputStream", outFile);
+                            // A stream channel also reads a provider whose file is not a regular file (a pipe).
+                            AndroidJavaObject inChann = new AndroidJavaClass("java.nio.channels.Channels").CallStatic<AndroidJavaObject>("newChannel", iStream);
+                            AndroidJavaObject outChann = outStream.Call<AndroidJavaObject>("getChannel");
+                            // Copies getStatSize bytes in one call; an unknown size (-1) copies up to the end of the stream.
+                            outChann.Call<long>("transferFrom", inChann, 0L, size < 0 ? long.MaxValue : size);
 
-                        inChann.Call("close");
-                        outChann.Call("close");
-                        foundFiles.Add(path);
-
-                        parc.Call("close");
+                            inChann.Call("close");
+                            outChann.Call("close");
+                            foundFiles.Add(path);
+                        }
+                        finally
+                        {
+                            // Also closed when opening or copying throws.
+                            if (iStream != null) iStream.Call("close");
+                            if (outStream != null) outStream.Call("close");
+                            parc.Call("close");
+                        }
                     }
                 }
             }
