@@ -1,4 +1,4 @@
-// Stand-in for the portal web service that the WelriRex client (005_WelriRex/src/Requests) calls.
+// Stand-in for the portal web service that the WelriRex client (src/WelriRex/Requests) calls.
 using System.Collections.Concurrent;
 using System.Security.Cryptography;
 using System.Text;
