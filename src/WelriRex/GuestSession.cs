@@ -89,8 +89,8 @@ namespace WelriRex
                 bool hasParameters = indexParameters != -1;
                 // Only the text after the first "?" is signed. The path itself is not.
                 string parameters = hasParameters ? urlPath.Substring(indexParameters + 1) : string.Empty;
-                string beginAuthenication = hasParameters ? string.Empty : "?";
-                return Connection.BaseUrl + urlPath + beginAuthenication + HmacAuthorization(parameters);
+                string beginAuthentication = hasParameters ? string.Empty : "?";
+                return Connection.BaseUrl + urlPath + beginAuthentication + HmacAuthorization(parameters);
             }
             return Connection.BaseUrl + urlPath;
         }

@@ -58,7 +58,7 @@ namespace WelriRex
         /// </summary>
         protected void ContentDisposition(UnityWebRequest request, string filename)
         {
-            request.SetRequestHeader("Content-Disposition", "attachment; filename=" + "\"" + filename + "\"" + "");
+            request.SetRequestHeader("Content-Disposition", "attachment; filename=" + "\"" + filename + "\"");
         }
 
 

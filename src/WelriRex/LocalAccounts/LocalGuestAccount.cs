@@ -16,10 +16,8 @@ namespace WelriRex.LocalAccounts
 
         public string GetLocalGuestId()
         {
-            string guestId = string.Empty;
             // Returns an empty string when nothing is stored yet.
-            guestId = PlayerPrefs.GetString(guestTokenPrefKey);
-            return guestId;
+            return PlayerPrefs.GetString(guestTokenPrefKey);
         }
 
         public void SetLocalGuestId(string guestId)

@@ -41,8 +41,8 @@ namespace WelriRex.LocalAccounts
             {
                 AndroidJavaObject accountManager = GetAccountManager();
                 // Removes only the first account of the type.
-                AndroidJavaObject accounts = GetLocalAccount(accountType);
-                bool result = accountManager.Call<bool>("removeAccountExplicitly", accounts);
+                AndroidJavaObject account = GetLocalAccount(accountType);
+                bool result = accountManager.Call<bool>("removeAccountExplicitly", account);
                 if (result)
                 {
                     Debug.Log("Account removed");
@@ -67,11 +67,11 @@ namespace WelriRex.LocalAccounts
 
             try
             {
-                AndroidJavaObject accounts = GetLocalAccount(accountType);
-                if (accounts != null)
+                AndroidJavaObject account = GetLocalAccount(accountType);
+                if (account != null)
                 {
                     // getUserData may return null for a key that was never set.
-                    result = GetAccountManager().Call<string>("getUserData", accounts, key);
+                    result = GetAccountManager().Call<string>("getUserData", account, key);
                 }
                 return result;
             }
@@ -89,10 +89,10 @@ namespace WelriRex.LocalAccounts
         {
             try
             {
-                AndroidJavaObject accounts = GetLocalAccount(accountType);
-                if (accounts != null)
+                AndroidJavaObject account = GetLocalAccount(accountType);
+                if (account != null)
                 {
-                    GetAccountManager().Call("setUserData", accounts, key, value);
+                    GetAccountManager().Call("setUserData", account, key, value);
                 }
             }
             catch
@@ -108,8 +108,8 @@ namespace WelriRex.LocalAccounts
         {
             try
             {
-                AndroidJavaObject accounts = GetLocalAccount(accountType);
-                if (accounts != null)
+                AndroidJavaObject account = GetLocalAccount(accountType);
+                if (account != null)
                 {
                     return true;
                 }
@@ -136,8 +136,7 @@ namespace WelriRex.LocalAccounts
                 using AndroidJavaObject activity = player.GetStatic<AndroidJavaObject>("currentActivity");
 
                 using AndroidJavaClass accountManagerClazz = new AndroidJavaClass("android.accounts.AccountManager");
-                AndroidJavaObject accountManager = accountManagerClazz.CallStatic<AndroidJavaObject>("get", activity);
-                return accountManager;
+                return accountManagerClazz.CallStatic<AndroidJavaObject>("get", activity);
             }
             catch (Exception ex)
             {

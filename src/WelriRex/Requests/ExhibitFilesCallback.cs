@@ -6,5 +6,5 @@ namespace WelriRex.Requests
     /// <summary>
     /// Reports the result together with several exhibit files.
     /// </summary>
-    public delegate void ExhibitFilesCallback(Result result, MultipleExhibitFiles multipleExhibits);
+    public delegate void ExhibitFilesCallback(Result result, MultipleExhibitFiles multipleExhibitFiles);
 }

@@ -30,8 +30,8 @@ namespace WelriRex.Requests
             {
                 if (result.Success)
                 {
-                    SingleUser user = SingleUser.FromJson(request.downloadHandler.text);
-                    callback(result, user.User);
+                    SingleUser response = SingleUser.FromJson(request.downloadHandler.text);
+                    callback(result, response.User);
                 }
                 else
                 {
