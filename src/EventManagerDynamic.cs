@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.Events;
 
 /// <summary>
-/// A dynamic UnitEvent class that has an identifier. 
+/// A dynamic UnityEvent class that has an identifier. 
 /// </summary>
 [System.Serializable]
 public class MyDynamicUnityEvent : UnityEvent<EventPayload>
@@ -57,8 +57,7 @@ public class EventPayload
     {
         try
         {
-            T data = (T)payload;
-            return data;
+            return (T)payload;
         }
         catch (System.Exception e)
         {

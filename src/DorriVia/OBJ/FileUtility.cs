@@ -55,7 +55,7 @@ namespace DorriVia.OBJ {
 
             WWW objWWW = null;
             WWW mtlWWW = null;
-            Dictionary<string, byte[]> textureWWW = new Dictionary<string, byte[]>();
+            Dictionary<string, byte[]> textureBytes = new Dictionary<string, byte[]>();
             WWW modelInfoWWW = null;
 
             // An empty path skips that download; a null path would throw here.
@@ -81,7 +81,7 @@ namespace DorriVia.OBJ {
                         // Textures are keyed by file name only, so the keys can match names
                         // referenced in the MTL file; a later texture of the same name replaces
                         // the earlier one.
-                        textureWWW[Path.GetFileName(keyValue.Key)] = www.bytes;
+                        textureBytes[Path.GetFileName(keyValue.Key)] = www.bytes;
                     }
                 });
             }
@@ -97,12 +97,12 @@ namespace DorriVia.OBJ {
             ViewObject viewObject = null;
             if (objWWW != null) {
                 // An empty texture set is passed to the loader as null.
-                if (textureWWW.Count == 0) {
-                    textureWWW = null;
+                if (textureBytes.Count == 0) {
+                    textureBytes = null;
                 }
 
                 // A missing or failed MTL is passed to the loader as null.
-                GameObject loadedModel = OBJLoader.LoadOBJFile(objWWW.bytes, mtlWWW?.bytes, textureWWW, "NewModel");
+                GameObject loadedModel = OBJLoader.LoadOBJFile(objWWW.bytes, mtlWWW?.bytes, textureBytes, "NewModel");
                 if (loadedModel != null) {
                     ModelInfo modelInfo = new ModelInfo();
                     if (modelInfoWWW != null) {

@@ -83,9 +83,7 @@ namespace DorriVia.OBJ
         {
             string jsonString = JsonConvert.SerializeObject(new ModelInfoJSON(this));
             // The BOM flag only affects GetPreamble, so these bytes carry no BOM.
-            Byte[] jsonBytes = new UTF8Encoding(true).GetBytes(jsonString);
-
-            return jsonBytes;
+            return new UTF8Encoding(true).GetBytes(jsonString);
         }
 
         public string GetJSON()

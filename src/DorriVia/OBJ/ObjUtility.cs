@@ -104,16 +104,16 @@ namespace DorriVia.OBJ
             Basically we have the bounds of the mesh, but with the center position we calculate the new local
             positions of each object.
             */
-            Vector3 bId;
+            Vector3 pivotCenter;
             if (modelInfo == null)
             {
-                bId = GetRendererBounds(parentObj).center;
+                pivotCenter = GetRendererBounds(parentObj).center;
             }
             else
             {
-                bId = modelInfo.Center;
+                pivotCenter = modelInfo.Center;
             }
-            pivot.transform.position = bId;
+            pivot.transform.position = pivotCenter;
             parentObj.transform.SetParent(pivot.transform,true);
             pivot.transform.position = parentPos;
             return pivot;
@@ -150,7 +150,7 @@ namespace DorriVia.OBJ
         /// </summary>
         public static ModelInfo CreateDefaultModelInfo()
         {
-            ModelInfo modelInfo = new ModelInfo()
+            return new ModelInfo()
             {
                 Center = Vector3.zero,
                 Scale = "mm",
@@ -158,8 +158,6 @@ namespace DorriVia.OBJ
                 Size = Vector3.one,
                 unitySize = Vector3.one * .001f
             };
-
-            return modelInfo;
         }
 
         /// <summary>

@@ -24,13 +24,13 @@ namespace DorriVia.Utils
 
             if (screenWidth * 3 > screenHeight * 4)
             {
-                screenWidth = (int)((float)screenHeight * 4f / 3f);
+                screenWidth = (int)(screenHeight * 4f / 3f);
             }
             else
             {
                 // Screens no wider than 4:3 (portrait, square, 5:4) keep the width and cut the
                 // height, so 1080x1920 crops to 1080x810 and 1280x1024 to 1280x960.
-                screenHeight = (int)((float)screenWidth * 3f / 4f);
+                screenHeight = (int)(screenWidth * 3f / 4f);
             }
 
             Texture2D screenImage = new Texture2D(screenWidth, screenHeight);
@@ -73,8 +73,7 @@ namespace DorriVia.Utils
         /// </summary>
         public static void CaptureLocalScreenshot(string filename, Action<string> callback, string path = "")
         {
-            string finalPath = string.Empty;
-            finalPath = path + filename + ".png";
+            string finalPath = path + filename + ".png";
             var oldAA = QualitySettings.antiAliasing;
             QualitySettings.antiAliasing = 1;
 

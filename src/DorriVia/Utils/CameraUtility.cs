@@ -51,9 +51,9 @@ namespace DorriVia.Utils
 
 			if (heightOffset)
 			{
-				Vector3 juststupidpos = cameraHandle.transform.localPosition;
-				juststupidpos[1] = size.y / 2;
-				cameraHandle.transform.localPosition = juststupidpos;
+				Vector3 handlePos = cameraHandle.transform.localPosition;
+				handlePos[1] = size.y / 2;
+				cameraHandle.transform.localPosition = handlePos;
 			}
 
 			Vector3 pos = cameraTarget.transform.localPosition;
