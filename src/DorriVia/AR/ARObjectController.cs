@@ -195,9 +195,9 @@ namespace DorriVia.AR
                 }
 
                 // Only colliders on the "ViewObject" layer count as touching the object.
-                LayerMask combinedMask = 1 << LayerMask.NameToLayer("ViewObject");
+                LayerMask viewObjectMask = 1 << LayerMask.NameToLayer("ViewObject");
 
-                GameObject touchedObject = RaycastHelper.GetTouchedObject(currentTouchPos, combinedMask, ARReferences.root.arCamera);
+                GameObject touchedObject = RaycastHelper.GetTouchedObject(currentTouchPos, viewObjectMask, ARReferences.root.arCamera);
 
                 // A touch on the object in edit mode starts a drag. The start height comes from
                 // the surface under the touch within 8 m, or else from a downward ray under the
@@ -366,8 +366,8 @@ namespace DorriVia.AR
         /// </summary>
         private void SetTransformOffset()
         {
-            LayerMask combinedMask = 1 << LayerMask.NameToLayer("ViewObject");
-            Vector3 colliderObjHit = RaycastHelper.GetPointOnObject(touchBeginViewPort, out bool success, combinedMask, ARReferences.root.arCamera, Mathf.Infinity);
+            LayerMask viewObjectMask = 1 << LayerMask.NameToLayer("ViewObject");
+            Vector3 colliderObjHit = RaycastHelper.GetPointOnObject(touchBeginViewPort, out bool success, viewObjectMask, ARReferences.root.arCamera, Mathf.Infinity);
 
             if (success)
             {

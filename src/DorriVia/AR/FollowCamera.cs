@@ -12,16 +12,16 @@ namespace DorriVia.AR
     {
         private List<Vector3> cameraPositions;
         private List<Quaternion> cameraRotations;
-        private Vector3 originalPos;
-        private Quaternion originalRot;
+        private Vector3 lastPos;
+        private Quaternion lastRot;
 
         private void Start()
         {
             cameraPositions = new List<Vector3>();
             cameraRotations = new List<Quaternion>();
 
-            originalPos = transform.position;
-            originalRot = transform.rotation;
+            lastPos = transform.position;
+            lastRot = transform.rotation;
         }
 
         private void Update()
@@ -35,16 +35,16 @@ namespace DorriVia.AR
 
             if(cameraPositions.Count > 0)
             {
-                transform.position = Vector3.Lerp(originalPos, cameraPositions[0], 0.5f);
-                transform.rotation = Quaternion.Lerp(originalRot, cameraRotations[0], 0.5f);
+                transform.position = Vector3.Lerp(lastPos, cameraPositions[0], 0.5f);
+                transform.rotation = Quaternion.Lerp(lastRot, cameraRotations[0], 0.5f);
             }
 
             // One queued pose is used and removed per frame, so the queue stays at about one entry
             // while poses keep arriving.
             if(cameraPositions.Count > 0)
             {
-                originalPos = transform.position;
-                originalRot = transform.rotation;
+                lastPos = transform.position;
+                lastRot = transform.rotation;
 
                 cameraPositions.RemoveAt(0);
                 cameraRotations.RemoveAt(0);

@@ -79,7 +79,7 @@ namespace DorriVia.AR
 
             success = false;
 
-            return new Vector3(0, 0, 0);
+            return Vector3.zero;
         }
     }
 }

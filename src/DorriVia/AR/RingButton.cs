@@ -76,7 +76,7 @@ namespace DorriVia.AR
 
             while(flash)
             {
-                material.color = new Color(0, 1, 0);
+                material.color = Color.green;
                 yield return new WaitForSeconds(0.5f);
 
                 material.color = originalColor;
