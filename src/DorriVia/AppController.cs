@@ -126,7 +126,7 @@ namespace DorriVia
 			{
 				Destroy(previewClone.gameObject);
 			}
-			previewClone = (ViewObject)Instantiate(viewObject);
+			previewClone = Instantiate(viewObject);
 			ObjUtility.ChangeLayerRecursive(previewClone.gameObject, "3dView");
 			previewClone.ToggleVisibility(true, true, false);
 			// The collider on the copy is turned off, so it does not answer touches meant for the

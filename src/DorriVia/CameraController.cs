@@ -219,11 +219,10 @@ namespace DorriVia
                 {
                     float yMouseAxis = lastMousePos.y - Input.mousePosition.y;
                     Vector3 temp = cameraHandle.transform.localPosition;
-                    Vector3 temp2 = temp;
-                    temp2[1] += yMouseAxis * Time.deltaTime * cameraHeightSpeedFactor;
+                    temp[1] += yMouseAxis * Time.deltaTime * cameraHeightSpeedFactor;
                     // The height stays between just above the floor and 1.5× the model height.
-                    temp2[1] = Mathf.Clamp(temp2[1], floorHeight + currentModelSize.y / 10, currentModelSize.y * 1.5f);
-                    cameraHandle.transform.localPosition = temp2;
+                    temp[1] = Mathf.Clamp(temp[1], floorHeight + currentModelSize.y / 10, currentModelSize.y * 1.5f);
+                    cameraHandle.transform.localPosition = temp;
                 }
 
                 lastMousePos = Input.mousePosition;

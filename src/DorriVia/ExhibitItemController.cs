@@ -68,7 +68,7 @@ namespace DorriVia
 				if (texture != null)
 				{
 					thumb.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
-					thumb.color = new Color(1, 1, 1);
+					thumb.color = Color.white;
 					initDone = true;
 				}
 				else

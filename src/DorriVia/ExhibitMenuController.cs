@@ -14,12 +14,12 @@ namespace DorriVia
 	public class ExhibitMenuController : MonoBehaviour
 	{
 		private ShowroomItemController showroomItemController;
-		private List<ExhibitItemController> exhibitItemController;
+		private List<ExhibitItemController> exhibitItemControllers;
 		private List<Exhibit> exhibits;
 
 		private void Awake()
 		{
-			exhibitItemController = new List<ExhibitItemController>();
+			exhibitItemControllers = new List<ExhibitItemController>();
 			exhibits = new List<Exhibit>();
 
 			BasicsApp.root.uiEventManager.AddListener("ShowroomClicked", OnShowroomClicked);
@@ -76,14 +76,14 @@ namespace DorriVia
 				exhibitItemController.exhibit = exhibit;
 				exhibitItemController.showroom = showroom;
 				exhibits.Add(exhibit);
-				this.exhibitItemController.Add(exhibitItemController);
+				exhibitItemControllers.Add(exhibitItemController);
 			}
 		}
 
 		private void ShowExhibitsForRoom(Showroom showroom)
 		{
 			// Only entries that belong to this showroom are made visible again.
-			foreach (ExhibitItemController exhibitItemController in exhibitItemController)
+			foreach (ExhibitItemController exhibitItemController in exhibitItemControllers)
 			{
 				if (exhibitItemController.showroom.Id == showroom.Id)
 				{
@@ -94,7 +94,7 @@ namespace DorriVia
 
 		private void HideExhibits()
 		{
-			foreach (ExhibitItemController exhibitItemController in exhibitItemController)
+			foreach (ExhibitItemController exhibitItemController in exhibitItemControllers)
 			{
 				exhibitItemController.gameObject.SetActive(false);
 			}
@@ -102,11 +102,11 @@ namespace DorriVia
 
 		private void ClearExhibits()
 		{
-			foreach (ExhibitItemController exhibitItemController in exhibitItemController)
+			foreach (ExhibitItemController exhibitItemController in exhibitItemControllers)
 			{
 				Destroy(exhibitItemController.gameObject);
 			}
-			exhibitItemController.Clear();
+			exhibitItemControllers.Clear();
 		}
 	}
 }

@@ -64,7 +64,7 @@ namespace DorriVia
 						if (texture != null)
 						{
 							DorriViaApp.root.view.currentLogo.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
-							DorriViaApp.root.view.currentLogo.color = new Color(1, 1, 1);
+							DorriViaApp.root.view.currentLogo.color = Color.white;
 						}
 						else//load logo again
 						{
@@ -92,7 +92,7 @@ namespace DorriVia
 			{
 				Destroy(previewClone.gameObject);
 			}
-			previewClone = (ViewObject)Instantiate(viewObject);
+			previewClone = Instantiate(viewObject);
 			ObjUtility.ChangeLayerRecursive(previewClone.gameObject, "3DPreview");
 			previewClone.ToggleVisibility(true, true, false);
 			previewClone.transform.position = DorriViaApp.root.view.previewCameraHandle.transform.position;

@@ -107,11 +107,11 @@ namespace DorriVia
                             else if (touches[0].phase == TouchPhase.Ended)
                             {
                                 singleTouchEnded.Invoke();
-                                Vector2 distance = Camera.main.ScreenToViewportPoint(touches[0].position);
+                                Vector2 touchEnd = Camera.main.ScreenToViewportPoint(touches[0].position);
                                 // A tap needs a release within 0.25 s of accumulated touch time
                                 // and movement under 1% of the viewport. currentTapTime only
                                 // resets when all fingers lift.
-                                if (currentTapTime < tapTime && Vector2.Distance(distance, touchStart) < tapMaxViewportDistance)
+                                if (currentTapTime < tapTime && Vector2.Distance(touchEnd, touchStart) < tapMaxViewportDistance)
                                 {
                                     singleTap.Invoke();
                                 }

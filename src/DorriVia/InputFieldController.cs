@@ -113,13 +113,13 @@ namespace DorriVia {
                 AndroidJavaObject view = unityPlayerObject.Call<AndroidJavaObject>("getView");
                 
                 // Create an Android rectangle object
-                using (AndroidJavaObject Rct = new AndroidJavaObject("android.graphics.Rect"))
+                using (AndroidJavaObject visibleFrame = new AndroidJavaObject("android.graphics.Rect"))
                 {
                     // Get the view visible dimensions to Android rectangle
-                    view.Call("getWindowVisibleDisplayFrame", Rct);
+                    view.Call("getWindowVisibleDisplayFrame", visibleFrame);
                     // With a 1920 pixel screen, a 1200 pixel visible frame and a factor of 1, this
                     // yields 720.
-                    var keyboardHeight = (Screen.height - Rct.Call<int>("height")) * screenSizeFactor;
+                    var keyboardHeight = (Screen.height - visibleFrame.Call<int>("height")) * screenSizeFactor;
                     return keyboardHeight;
                 }
             }

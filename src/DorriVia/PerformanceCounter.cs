@@ -50,8 +50,7 @@ namespace DorriVia {
         {
             if (Input.GetKeyDown(KeyCode.F9))
             {
-                var alpha = cGroup.alpha;
-                if (alpha > 0)
+                if (cGroup.alpha > 0)
                     cGroup.alpha = 0;
                 else
                     cGroup.alpha = 1;

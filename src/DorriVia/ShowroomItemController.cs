@@ -55,7 +55,7 @@ namespace DorriVia
 				if (texture != null)
 				{
 					_thumb.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
-					_thumb.color = new Color(1, 1, 1);
+					_thumb.color = Color.white;
 					_loadingCircle.SetActive(false);
 				}
 				else

@@ -75,9 +75,9 @@ namespace DorriVia
         /// </summary>
         private void ClearShowroomViews(List<ShowroomItemController> list)
         {
-            foreach (var currentExhibitView in list)
+            foreach (var showroomItem in list)
             {
-                Destroy(currentExhibitView.gameObject);
+                Destroy(showroomItem.gameObject);
             }
             // Unloads assets that the destroyed items no longer reference; the list is cleared
             // afterwards so it never holds destroyed objects.
@@ -91,17 +91,17 @@ namespace DorriVia
             // case-insensitive on both sides.
             txt = txt.ToLower();
             // Only guest showrooms are filtered; user items are left as they are.
-            foreach (var exhibitView in guestShowroomItemController)
+            foreach (var showroomItem in guestShowroomItemController)
             {
                 if (txt == string.Empty || txt == null)
-                    exhibitView.gameObject.SetActive(true);
+                    showroomItem.gameObject.SetActive(true);
                 else
                 {
-                    var contains = exhibitView.showroom.Name.ToLower();
-                    if (!contains.Contains(txt))
-                        exhibitView.gameObject.SetActive(false);
+                    var lowerName = showroomItem.showroom.Name.ToLower();
+                    if (!lowerName.Contains(txt))
+                        showroomItem.gameObject.SetActive(false);
                     else
-                        exhibitView.gameObject.SetActive(true);
+                        showroomItem.gameObject.SetActive(true);
                 }
             }
         }

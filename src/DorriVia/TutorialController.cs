@@ -80,9 +80,9 @@ namespace DorriVia
         private void OnARModeEnabled(EventPayload payload)
         {
             ClearButtons();
-            var enbale = payload.GetPayloadData<bool>();
+            var enable = payload.GetPayloadData<bool>();
 
-            if (enbale)
+            if (enable)
             {
                 SetupTutorial(string.Empty,
                 StringTable.GetString(StringTableEnum.help_floorsearchTutorial),

@@ -60,14 +60,14 @@ namespace DorriVia
 
         private void OnLoading(EventPayload payload)
         {
-            DorriViaApp.root.view.loginEmail.GetComponent<Image>().color = new Color(1f, 1f, 1f);
-            DorriViaApp.root.view.loginPassword.GetComponent<Image>().color = new Color(1f, 1f, 1f);
+            DorriViaApp.root.view.loginEmail.GetComponent<Image>().color = Color.white;
+            DorriViaApp.root.view.loginPassword.GetComponent<Image>().color = Color.white;
 
-            DorriViaApp.root.view.registerFirstName.GetComponent<Image>().color = new Color(1f, 1f, 1f);
-            DorriViaApp.root.view.registerLastName.GetComponent<Image>().color = new Color(1f, 1f, 1f);
-            DorriViaApp.root.view.registerEmail.GetComponent<Image>().color = new Color(1f, 1f, 1f);
-            DorriViaApp.root.view.registerPassword.GetComponent<Image>().color = new Color(1f, 1f, 1f);
-            DorriViaApp.root.view.registerPasswordValidation.GetComponent<Image>().color = new Color(1f, 1f, 1f);
+            DorriViaApp.root.view.registerFirstName.GetComponent<Image>().color = Color.white;
+            DorriViaApp.root.view.registerLastName.GetComponent<Image>().color = Color.white;
+            DorriViaApp.root.view.registerEmail.GetComponent<Image>().color = Color.white;
+            DorriViaApp.root.view.registerPassword.GetComponent<Image>().color = Color.white;
+            DorriViaApp.root.view.registerPasswordValidation.GetComponent<Image>().color = Color.white;
         }
 
         private void OnRegisterError(EventPayload payload)

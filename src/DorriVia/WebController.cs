@@ -241,10 +241,10 @@ namespace DorriVia
         /// </summary>
         public void GetExhibitsForShowroom(WelriRex.Models.Showroom showroom, System.Action<List<WelriRex.Models.Exhibit>> callback)
         {
-            WelriRex.Requests.GuestReadsExhibitsByShowroom requestCartEntries = new WelriRex.Requests.GuestReadsExhibitsByShowroom();
-            requestCartEntries.ShowroomId = showroom.Id;
+            WelriRex.Requests.GuestReadsExhibitsByShowroom exhibitsRequest = new WelriRex.Requests.GuestReadsExhibitsByShowroom();
+            exhibitsRequest.ShowroomId = showroom.Id;
             
-            sessionController.Execute<WelriRex.Requests.ExhibitsCallback>(requestCartEntries, (WelriRex.Result result, WelriRex.Models.MultipleExhibits exhibits) => {
+            sessionController.Execute<WelriRex.Requests.ExhibitsCallback>(exhibitsRequest, (WelriRex.Result result, WelriRex.Models.MultipleExhibits exhibits) => {
                 if (result.Success) {
                     callback.Invoke(exhibits.Exhibits);
                 }
