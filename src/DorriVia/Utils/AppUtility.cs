@@ -73,13 +73,12 @@ namespace DorriVia.Utils
         /// </summary>
         public static void CaptureLocalScreenshot(string filename, Action<string> callback, string path = "")
         {
-            string finalPath = path + filename + ".png";
+            string finalPath = Path.Combine(path, filename + ".png");
             var oldAA = QualitySettings.antiAliasing;
             QualitySettings.antiAliasing = 1;
 
             BasicsApp.root.StartCoroutine(WaitForSeconds(() =>
             {
-                finalPath = Path.Combine(path, filename + ".png");
                 ScreenCapture.CaptureScreenshot(finalPath);
 
                 BasicsApp.root.StartCoroutine(WaitForSeconds(() =>
