@@ -92,8 +92,6 @@ public class EventManagerDynamic : MonoBehaviour
         // The dictionary made by the field initializer is kept, so listeners added before this
         // manager's Awake stay. Duplicate and empty names in eventList are skipped by
         // CreateEventFromString.
-        if (eventDictionary == null)
-            eventDictionary = new Dictionary<string, MyDynamicUnityEvent>(); //Base setup to initialize dictionary
         foreach (string i in eventList)
         {
             CreateEventFromString(i);
